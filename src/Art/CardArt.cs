@@ -92,6 +92,9 @@ namespace TordeMex.Art
             extent = half > 1f ? half : 100f;
         }
 
+        /// <summary>A plain part with no sprite; the caller sets its colour.</summary>
+        protected Image Img() { return Img(null, Color.white); }
+
         protected Image Img(Sprite sprite, Color color, Transform parent = null)
         {
             var go = new GameObject("Part", typeof(RectTransform), typeof(Image));

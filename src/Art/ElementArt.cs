@@ -59,6 +59,7 @@ namespace TordeMex.Art
         /// rotation so that it matches a six-argument Action.
         /// </summary>
         protected Image I(Sprite s, Color c) { return Img(s, c); }
+        protected Image I() { return I(null, Color.white); }
         protected void P(Graphic g, float x, float y, float w, float h, float r) { Place(g, x, y, w, h, r); }
         protected Flame NewFlame() { return new Flame(this, I); }
     }

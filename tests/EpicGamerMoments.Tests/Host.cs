@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using Photon.Pun;
+using TordeMex;
+using UnityEngine;
+using Xunit;
+
+namespace EpicGamerMoments.Tests
+{
+    /// <summary>
+    /// The loader's part, shared by every test: the plugin is loaded once per run (it and Harmony
+    /// are process-wide), and each test gets an empty scene with a fresh match.
+    /// </summary>
+    internal static class Host
+    {
+        public const float Frame = 0.02f;
+        public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "egm-tests-" + Guid.NewGuid().ToString("N"));
+        private static bool loaded;
+
+        public static string ConfigFile => Path.Combine(ConfigFolder, EpicGamerPlugin.ModId + ".cfg");
+
+        public static void NewMatch()
+        {
+            if (!loaded)
+            {
+                loaded = true;
+                BepInEx.Paths.ConfigPath = ConfigFolder;
+                Match.Boot();
+                var manager = new GameObject("BepInEx_Manager");
+                UnityEngine.Object.DontDestroyOnLoad(manager);
+                manager.AddComponent<EpicGamerPlugin>();
+                Engine.Step(Frame);
+            }
+            PhotonNetwork.OfflineMode = true;
+            PhotonNetwork.InRoom = false;
+            PhotonNetwork.IsMasterClient = true;
+            Engine.ResetScene();
+            Match.Boot();
+            Engine.Step(Frame);
+        }
+
+        public static void Run(float seconds) => Engine.Run(seconds, Frame);
+
+        /// <summary>A floor from x -30 to 30 with its top at y 0, and players standing on it.</summary>
+        public static Player[] Floor(params (int team, float x)[] players)
+        {
+            Match.AddBox("Floor", 0f, -1f, 60f, 2f);
+            return players.Select(p => Match.AddPlayer(p.team, p.x, 0.5f)).ToArray();
+        }
+
+        /// <summary>The game started with these players, and the first point on.</summary>
+        public static Player[] Game(params (int team, float x)[] players)
+        {
+            Player[] made = Floor(players);
+            Match.StartGame();
+            Match.PointStart();
+            Run(0.1f);
+            return made;
+        }
+
+        public static void Kill(Player victim, Player by)
+        {
+            victim.data.healthHandler.CallTakeDamage(Vector2.up * (victim.data.health + 1f), victim.transform.position,
+                by?.data.weaponHandler.gun.gameObject, by);
+        }
+
+        public static void NoErrors() => Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>Every test runs in the one collection: the plugin is process-wide.</summary>
+    [CollectionDefinition("Plugin", DisableParallelization = true)]
+    public class PluginCollection
+    {
+    }
+}
