@@ -140,7 +140,7 @@ internal static class Program
                 return true;
             case "damage":
                 Player hurt = P(w[1]);
-                Player by = w.Length > 3 && w[2] == "by" ? P(w[3]) : null;
+                Player by = w.Length > 4 && w[3] == "by" ? P(w[4]) : null;
                 hurt.data.healthHandler.CallTakeDamage(Vector2.up * F(w[2]), hurt.transform.position, by?.data.weaponHandler.gun.gameObject, by);
                 Console.WriteLine($"player {w[1]} health {hurt.data.health:0.#}");
                 Step();
@@ -164,7 +164,7 @@ internal static class Program
     private static void Step()
     {
         Engine.Step(Frame);
-        foreach (string label in GUI.Drawn)
+        foreach (string label in GUI.Drawn.Distinct())
             if (!onScreen.Contains(label)) Console.WriteLine("[Screen] " + label.Replace("\n", " | "));
         onScreen.Clear();
         onScreen.UnionWith(GUI.Drawn);
@@ -221,7 +221,7 @@ internal static class Program
 
     private static void Show()
     {
-        foreach (string label in GUI.Drawn) Console.WriteLine("  screen: " + label.Replace("\n", " | "));
+        foreach (string label in GUI.Drawn.Distinct()) Console.WriteLine("  screen: " + label.Replace("\n", " | "));
         foreach (Text t in Engine.All<Text>().Where(t => t.isActiveAndEnabled && t.text.Trim().Length > 0))
             Console.WriteLine("  canvas: " + t.text);
         foreach (TextMeshProUGUI t in Engine.All<TextMeshProUGUI>().Where(t => t.isActiveAndEnabled && t.text.Trim().Length > 0 && t.GetComponentInParent<MenuToggle>() == null && (menu == null || !t.transform.IsChildOf(menu.transform))))

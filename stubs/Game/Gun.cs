@@ -14,7 +14,8 @@ public class Gun : MonoBehaviour
 
     public Action<GameObject> ShootPojectileAction;
     public bool isReloading;
-    public float attackSpeed = 0.3f;
+    /// <summary>On a player's gun the fire delay in seconds; on a card's, its multiplier.</summary>
+    public float attackSpeed = 1f;
     public float damage = 1f;
     public float dmgMOnBounce = 1f;
     public float projectileSpeed = 1f;

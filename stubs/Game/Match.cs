@@ -96,7 +96,7 @@ public static class Match
         ammo.transform.SetParent(gunObject.transform, false);
         ammo.AddComponent<GunAmmo>();
         data.weaponHandler.gun = gun;
-        data.stats.ResetStats();
+        gun.ResetStats();
         data.isPlaying = GameManager.instance.battleOngoing;
         PlayerManager.instance.players.Add(player);
         return player;

@@ -158,12 +158,12 @@ public class Gravity : MonoBehaviour
 {
     internal const float BaseForce = 30f;
 
-    public float gravityForce;
+    public float gravityForce = BaseForce;
 
+    /// <summary>The body's first frame; the force it starts with is the field's value.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Start()
     {
-        if (gravityForce == 0f) gravityForce = BaseForce;
     }
 }
 

@@ -1,0 +1,127 @@
+using System.Linq;
+using InControl;
+using TordeMex;
+using TordeMex.Challenges;
+using TordeMex.Elements;
+using UnityEngine;
+using Xunit;
+
+namespace EpicGamerMoments.Tests
+{
+    /// <summary>The shared parts: game-mode hooks, the death dispatch, the stat reset fix, aim.</summary>
+    [Collection("Plugin")]
+    public class GameFlowTests
+    {
+        public GameFlowTests()
+        {
+            Host.NewMatch();
+        }
+
+        [Fact]
+        public void GameStartClearsTheBannerAndPickHooksFlagThePickPhase()
+        {
+            Host.Floor((0, -5f), (1, 5f));
+            MomentBanner.Show("OLD NEWS", null, Color.white);
+            Host.Run(0.1f);
+            Assert.Contains("OLD NEWS", GUI.Drawn);
+
+            Match.StartGame();
+            Host.Run(0.1f);
+            Assert.DoesNotContain("OLD NEWS", GUI.Drawn);
+
+            Match.PickStart();
+            Assert.True(ChallengeHud.PickPhase);
+            Match.PickEnd();
+            Assert.False(ChallengeHud.PickPhase);
+        }
+
+        [Fact]
+        public void PointEndClearsPinsAndElementState()
+        {
+            Player[] p = Host.Floor((0, -5f), (1, 0f));
+            Match.StartGame();
+            Match.Pick(p[0], "Gravity Well");
+            Match.Pick(p[0], "Fire Rounds");
+            Match.PointStart();
+            Host.Run(0.1f);
+            p[0].data.input.aimPoint = new Vector3(0f, 0.5f, 0f);
+            Engine.MoveMouse(MainCam.instance.cam.WorldToScreenPoint(new Vector3(0f, 0.5f, 0f)));
+            p[0].data.input.tapBlock = true;
+            p[0].data.input.tapShoot = true;
+            Host.Run(0.5f);
+            Assert.True(GravityPin.IsPinned(p[1].data));
+            Assert.Equal(0.5f, p[1].data.stats.movementSpeed, 3);
+            float burning = p[1].data.health;
+            Host.Run(0.5f);
+            Assert.True(p[1].data.health < burning);
+
+            Match.PointEnd();
+            Host.Run(0.1f);
+            Assert.False(GravityPin.IsPinned(p[1].data));
+            Assert.Equal(1f, p[1].data.stats.movementSpeed, 3);
+            float after = p[1].data.health;
+            Host.Run(1f);
+            Assert.Equal(after, p[1].data.health);
+            Host.NoErrors();
+        }
+
+        [Fact]
+        public void PlayerDiedReachesMomentsChallengesAndElementDeaths()
+        {
+            ChallengeState.RPC_Sync(true, 0);
+            Player[] p = Host.Floor((0, -5f), (1, 5f), (1, 7f));
+            Match.StartGame();
+            Match.Pick(p[0], "Clutch");
+            Match.Pick(p[0], "Fire Rounds");
+            Match.Pick(p[0], "Combustion");
+            Match.PointStart();
+            Host.Run(0.1f);
+            p[0].data.health = 20f;
+            ElementStatus.For(p[1]).Ignite(p[0], 7f, 3f);
+            Host.Run(0.1f);
+
+            Host.Kill(p[1], p[0]);
+            Host.Run(0.1f);
+
+            Assert.Equal(100f, p[0].data.health);
+            Assert.True(p[2].data.health <= 85f);
+            Assert.Equal(1, p[0].GetComponent<ChallengeTracker>().Progress(ChallengeId.Rampage));
+            ChallengeState.RPC_Sync(false, 0);
+        }
+
+        [Fact]
+        public void ResetStatsPutsJumpsAndGravityBack()
+        {
+            Player[] p = Host.Floor((0, 0f));
+            Host.Run(0.1f);
+            Gravity gravity = p[0].GetComponent<Gravity>();
+            float start = gravity.gravityForce;
+            Match.Pick(p[0], "Marathon");
+            p[0].data.jumps = 3;
+            p[0].data.currentJumps = 3;
+            gravity.gravityForce = start * 0.5f;
+
+            p[0].data.stats.ResetStats();
+
+            Assert.Equal(1, p[0].data.jumps);
+            Assert.Equal(1, p[0].data.currentJumps);
+            Assert.Equal(start, gravity.gravityForce);
+        }
+
+        [Fact]
+        public void AimFollowsTheMouseOrTheStick()
+        {
+            Player[] p = Host.Floor((0, 2f));
+            Engine.MoveMouse(MainCam.instance.cam.WorldToScreenPoint(new Vector3(-7f, 3f, 0f)));
+            Vector2 mouse = Aim.CursorPoint(p[0]);
+            Assert.Equal(-7f, mouse.x, 3);
+            Assert.Equal(3f, mouse.y, 3);
+
+            p[0].data.playerActions.Device = new InputDevice();
+            p[0].data.input.aimDirection = new Vector3(0f, 2f, 0f);
+            Assert.Equal(new Vector2(2f, 10.5f), Aim.CursorPoint(p[0]));
+            p[0].data.input.aimDirection = new Vector3(0.05f, 0f, 0f);
+            Assert.Equal(new Vector2(12f, 0.5f), Aim.CursorPoint(p[0]));
+        }
+    }
+}
