@@ -17,6 +17,10 @@ namespace EpicGamerMoments.Tests
         public const float Frame = 0.02f;
         public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "egm-tests-" + Guid.NewGuid().ToString("N"));
         private static bool loaded;
+        private static StringWriter output;
+
+        /// <summary>Whether this test's log (the plugin's and the game's lines) holds the text.</summary>
+        public static bool Logged(string text) => output.ToString().Contains(text);
 
         public static string ConfigFile => Path.Combine(ConfigFolder, EpicGamerPlugin.ModId + ".cfg");
 
@@ -32,10 +36,14 @@ namespace EpicGamerMoments.Tests
                 manager.AddComponent<EpicGamerPlugin>();
                 Engine.Step(Frame);
             }
+            output = new StringWriter();
+            Console.SetOut(output);
             PhotonNetwork.OfflineMode = true;
             PhotonNetwork.InRoom = false;
             PhotonNetwork.IsMasterClient = true;
             Engine.ResetScene();
+            // The banner queue is process-wide: each test starts with an empty screen.
+            MomentBanner.Clear();
             Match.Boot();
             Engine.Step(Frame);
         }
@@ -66,6 +74,29 @@ namespace EpicGamerMoments.Tests
         }
 
         public static void NoErrors() => Assert.Empty(Engine.Errors);
+
+        /// <summary>The player aims (and the mouse points) at a world point.</summary>
+        public static void AimAt(Player p, float x, float y)
+        {
+            p.data.input.aimPoint = new Vector3(x, y, 0f);
+            Engine.MoveMouse(MainCam.instance.cam.WorldToScreenPoint(new Vector3(x, y, 0f)));
+        }
+
+        /// <summary>One shot at a point, and the time for the bullet to land.</summary>
+        public static void Shoot(Player p, float x, float y)
+        {
+            AimAt(p, x, y);
+            p.data.input.tapShoot = true;
+            Run(0.4f);
+        }
+
+        public static void Block(Player p)
+        {
+            p.data.input.tapBlock = true;
+            Run(Frame * 2);
+        }
+
+        public static bool OnScreen(string text) => GUI.Drawn.Contains(text);
     }
 
     /// <summary>Every test runs in the one collection: the plugin is process-wide.</summary>
