@@ -182,8 +182,8 @@ namespace TordeMex
         /// </summary>
         private static void Postfix(Player player)
         {
-            MomentsTracker.HandleDeath(player);
             ChallengeTracker.HandleDeath(player);
+            MomentsTracker.HandleDeath(player);
             ElementDeaths.Handle(player);
         }
     }

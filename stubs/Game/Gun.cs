@@ -177,10 +177,11 @@ public class ProjectileHit : MonoBehaviour
         return m == top ? Vector2.up : m == bottom ? Vector2.down : m == left ? new Vector2(-1f, 0f) : Vector2.right;
     }
 
-    /// <summary>The bullet's end: damage a player (or be blocked), run the hit actions, vanish.</summary>
+    /// <summary>The bullet's end: run the hit actions, damage a player (or be blocked), vanish.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Hit(HitInfo hit, bool forceCall = false)
     {
+        foreach (Action<HitInfo> action in hitActions.ToArray()) action(hit);
         Player target = hit.transform != null ? hit.transform.GetComponentInParent<Player>() : null;
         if (target != null && !target.data.dead)
         {
@@ -195,7 +196,6 @@ public class ProjectileHit : MonoBehaviour
                 target.data.healthHandler.CallTakeDamage(forward * (damage * dealDamageMultiplierr), hit.point, weapon, ownPlayer);
             }
         }
-        foreach (Action<HitInfo> action in hitActions.ToArray()) action(hit);
         Destroy(gameObject);
     }
 }

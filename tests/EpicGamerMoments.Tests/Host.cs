@@ -42,6 +42,8 @@ namespace EpicGamerMoments.Tests
             PhotonNetwork.InRoom = false;
             PhotonNetwork.IsMasterClient = true;
             Engine.ResetScene();
+            // Challenges are off unless a test turns them on.
+            TordeMex.Challenges.ChallengeState.RPC_Sync(false, 0);
             // The banner queue is process-wide: each test starts with an empty screen.
             MomentBanner.Clear();
             Match.Boot();
