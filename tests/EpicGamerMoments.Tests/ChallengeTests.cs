@@ -211,6 +211,40 @@ namespace EpicGamerMoments.Tests
         }
 
         [Fact]
+        public void ElementHitsCountForPyromaniacPlagueDoctorOverloadAndColdBlooded()
+        {
+            Player[] p = Game(new[] { (0, -5f), (1, 5f) }, (0, "Fire Rounds"), (0, "Venom Rounds"), (0, "Arc Rounds"), (0, "Frost Rounds"));
+            p[1].data.health = 1000f;
+            Host.Shoot(p[0], 5f, 0.5f);
+            Host.Run(2.1f);
+            Assert.Equal(1, Progress(p[0], ChallengeId.Overload));
+            Assert.Equal(2, Progress(p[0], ChallengeId.Pyromaniac));
+            Assert.Equal(2, Progress(p[0], ChallengeId.PlagueDoctor));
+            Host.Kill(p[1], p[0]);
+            Assert.Equal(1, Progress(p[0], ChallengeId.ColdBlooded));
+        }
+
+        [Fact]
+        public void ElementRewardsActThroughTheirNames()
+        {
+            Player[] p = Game(new[] { (0, -10f), (1, 5f), (1, 8f), (1, 10f) },
+                (0, "Fire Rounds"), (0, "Pyromaniac"), (0, "Arc Rounds"), (0, "Overcharge"), (0, "Overload"),
+                (0, "Frost Rounds"), (0, "Cold Blooded"), (0, "Venom Rounds"), (0, "Plague Doctor"));
+            foreach (Player q in p.Skip(1)) q.data.health = q.data.maxHealth = 1000f;
+            Assert.Equal(7f * 1.5f, TordeMex.Elements.ElementHits.BurnDps(p[0]), 3);
+            for (int i = 0; i < 4; i++) Host.Shoot(p[0], 5f, 0.5f);
+            Assert.True(Host.Logged("Moment: OVERCHARGED! PLAYER 1"));
+            Assert.True(p[2].data.health < 1000f && p[3].data.health < 1000f);
+            TordeMex.Elements.ElementStatus status = p[1].GetComponent<TordeMex.Elements.ElementStatus>();
+            Assert.True(status.HealBlocked);
+            float before = p[1].data.health;
+            p[1].data.healthHandler.Heal(50f);
+            Assert.Equal(before, p[1].data.health);
+            Host.Run(3f);
+            Assert.True(status.Chilled);
+        }
+
+        [Fact]
         public void HudShowsThreeToastsForTheirTimeAndTheListWhilePicking()
         {
             Player[] p = Game(new[] { (0, -5f), (1, 5f) });

@@ -84,9 +84,10 @@ namespace EpicGamerMoments.Tests
             Engine.MoveMouse(MainCam.instance.cam.WorldToScreenPoint(new Vector3(x, y, 0f)));
         }
 
-        /// <summary>One shot at a point, and the time for the bullet to land.</summary>
+        /// <summary>One shot at a point (after any reload), and the time for the bullet to land.</summary>
         public static void Shoot(Player p, float x, float y)
         {
+            while (p.data.weaponHandler.gun.isReloading) Run(Frame);
             AimAt(p, x, y);
             p.data.input.tapShoot = true;
             Run(0.4f);
