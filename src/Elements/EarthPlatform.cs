@@ -25,6 +25,7 @@ namespace TordeMex.Elements
         private float height;
         private float born;
         private float lifetime;
+        private Vector2 home;
         private readonly List<Transform> chunks = new List<Transform>();
         private readonly List<Vector2> chunkVel = new List<Vector2>();
         private BoxCollider2D box;
@@ -50,6 +51,7 @@ namespace TordeMex.Elements
             platform.height = height;
             platform.lifetime = seconds;
             platform.born = Time.time;
+            platform.home = at;
             platform.box = go.AddComponent<BoxCollider2D>();
             platform.box.size = new Vector2(width, height);
             platform.sr = go.AddComponent<SpriteRenderer>();
@@ -143,7 +145,8 @@ namespace TordeMex.Elements
                 {
                     // The shake amplitude grows linearly from 0 at 0.6s left to 0.072 at expiry.
                     float shake = (0.6f - left) * 0.12f;
-                    sr.transform.localPosition = new Vector3(Random.Range(-shake, shake), Random.Range(-shake, shake), 0f);
+                    // The platform shakes about the spot where it was raised.
+                    sr.transform.localPosition = (Vector3)home + new Vector3(Random.Range(-shake, shake), Random.Range(-shake, shake), 0f);
                 }
                 if (left <= 0f)
                 {

@@ -60,11 +60,15 @@ namespace UnboundLib
         /// <summary>Calls the [UnboundRPC] method on every machine; on one machine, here.</summary>
         public static void RPC(Type targetType, string methodName, params object[] data) => Find(targetType, methodName).Invoke(null, data);
 
-        /// <summary>Calls the [UnboundRPC] method on the other machines; there are none here.</summary>
+        private static readonly HashSet<string> unsent = new HashSet<string>();
+
+        /// <summary>Calls the [UnboundRPC] method on the other machines; there are none here, which
+        /// the log says once for each method.</summary>
         public static void RPC_Others(Type targetType, string methodName, params object[] data)
         {
             Find(targetType, methodName);
-            Console.WriteLine($"[Info   :UnboundLib] RPC_Others {targetType.Name}.{methodName}: no other machine in the room");
+            if (unsent.Add(targetType.Name + "." + methodName))
+                Console.WriteLine($"[Info   :UnboundLib] RPC_Others {targetType.Name}.{methodName}: no other machine in the room");
         }
 
         private static MethodInfo Find(Type targetType, string methodName) =>
