@@ -286,10 +286,10 @@ internal static class Program
         Step();
         Graphic[] parts = art.GetComponentsInChildren<Graphic>(true);
         string[] before = parts.Select(Pose).ToArray();
-        for (int i = 0; i < 15; i++) Step();
+        for (int i = 0; i < 50; i++) Step();
         parts = art.GetComponentsInChildren<Graphic>(true);
         int moved = parts.Where((g, i) => i < before.Length && Pose(g) != before[i]).Count();
-        Console.WriteLine($"  art: {parts.Length} parts built, {moved} moved or changed colour over 0.3 s");
+        Console.WriteLine($"  art: {parts.Length} parts built, {moved} moved or changed colour over 1 s");
         UnityEngine.Object.Destroy(canvas);
         Step();
     }

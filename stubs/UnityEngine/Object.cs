@@ -38,8 +38,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object x, Object y) => !(x == y);
 
-        public static implicit operator bool(Object o) => o != null;
-
         public override bool Equals(object other) => other is Object o ? this == o : other == null && this == null;
 
         public override int GetHashCode() => instanceId;
@@ -182,7 +180,7 @@ namespace UnityEngine
             foreach (Component c in source.components)
             {
                 if (c is Transform || c == null) continue;
-                Component made = c.ShallowCopy();
+                Component made = c.Copy();
                 copy.Attach(made);
                 map[c] = made;
             }
@@ -218,15 +216,17 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal Component ShallowCopy()
+        /// <summary>A fresh component of the same type with this one's saved fields, as Unity's
+        /// copy keeps public fields (and the engine's own) and starts the rest anew.</summary>
+        internal Component Copy()
         {
-            var copy = (Component)MemberwiseClone();
-            copy.ResetCopy();
+            var copy = (Component)Activator.CreateInstance(GetType(), true);
+            for (Type t = GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && (f.IsPublic || t.Assembly == typeof(Object).Assembly)) f.SetValue(copy, f.GetValue(this));
+            if (this is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
             return copy;
-        }
-
-        internal virtual void ResetCopy()
-        {
         }
 
         /// <summary>Points a copy's references to objects of the copied tree at their copies.</summary>
@@ -234,10 +234,10 @@ namespace UnityEngine
         {
             for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    | System.Reflection.BindingFlags.DeclaredOnly))
                 {
                     if (f.GetValue(this) is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(this, mapped);
-                    else if (f.GetValue(this) is IList list && !f.FieldType.IsArray && list.Count > 0 && list[0] is Object)
+                    else if (f.GetValue(this) is IList list && !f.FieldType.IsArray && !f.IsInitOnly)
                     {
                         var fresh = (IList)Activator.CreateInstance(f.FieldType);
                         foreach (object item in list)
@@ -268,14 +268,6 @@ namespace UnityEngine
             // Unity runs a coroutine up to its first yield at once.
             co.Advance();
             return co;
-        }
-
-        internal override void ResetCopy()
-        {
-            awoken = false;
-            started = false;
-            typeof(MonoBehaviour).GetField(nameof(coroutines), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(this, new List<Coroutine>());
         }
     }
 

@@ -64,10 +64,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-
-        internal override void ResetCopy()
-        {
-        }
     }
 
     public class Material : Object
