@@ -46,6 +46,13 @@ namespace EpicGamerMoments.Tests
 
             Match.PointEnd();
             Assert.Equal(new Vector2(0f, 3f), (Vector2)rock.transform.position);
+
+            // Another machine's drag arrives as moves that this copy smooths toward.
+            MapPieces.RPC_Move(MapPieces.PathOf(rock.transform), 2f, 3f);
+            Host.Run(Host.Frame);
+            Assert.Equal(1f, rock.transform.position.x, 3);
+            Host.Run(0.3f);
+            Assert.Equal(2f, rock.transform.position.x, 1);
         }
 
         [Fact]
