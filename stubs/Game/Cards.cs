@@ -30,10 +30,7 @@ public class CardInfoStat
 {
     public enum SimpleAmount
     {
-        notAssigned,
-        aLittleBitOf,
-        Some,
-        aLotOf
+        notAssigned
     }
 
     public bool positive;

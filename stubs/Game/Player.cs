@@ -297,9 +297,7 @@ public class BlockTrigger : MonoBehaviour
 {
     public enum BlockTriggerType
     {
-        Default,
-        ShieldCharge,
-        Echo
+        Default
     }
 }
 

@@ -6,7 +6,6 @@ namespace TMPro
 {
     public enum TextAlignmentOptions
     {
-        Center = 514,
         TopRight = 260
     }
 

@@ -183,7 +183,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         F6 = 287
     }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple,
-        Sliced,
         Tiled
     }
 
@@ -112,8 +111,7 @@ namespace UnityEngine
 
     public enum SpriteMeshType
     {
-        FullRect,
-        Tight
+        FullRect
     }
 
     public class Texture : Object
@@ -195,9 +193,7 @@ namespace UnityEngine
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceOverlay
     }
 
     public sealed class Canvas : Behaviour

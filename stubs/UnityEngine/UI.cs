@@ -26,10 +26,6 @@ namespace UnityEngine.UI
 
         public enum FillMethod
         {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
             Radial360
         }
 
@@ -37,8 +33,7 @@ namespace UnityEngine.UI
         {
             Bottom,
             Right,
-            Top,
-            Left
+            Top
         }
 
         public Sprite sprite { get; set; }

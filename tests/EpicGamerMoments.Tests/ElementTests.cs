@@ -15,17 +15,6 @@ namespace EpicGamerMoments.Tests
             Host.NewMatch();
         }
 
-        /// <summary>The game started; player 1 holds the cards; the point on.</summary>
-        private static Player[] Armed(string[] cards, params (int team, float x)[] players)
-        {
-            Player[] p = Host.Floor(players);
-            Match.StartGame();
-            foreach (string card in cards) Match.Pick(p[0], card);
-            Match.PointStart();
-            Host.Run(0.1f);
-            return p;
-        }
-
         private static void Tough(params Player[] players)
         {
             foreach (Player p in players) p.data.health = p.data.maxHealth = 1000f;
@@ -34,7 +23,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void FireRoundsBurnsInTicksAndWallHitsLeaveBurningPatches()
         {
-            Player[] p = Armed(new[] { "Fire Rounds" }, (0, -5f), (1, 5f), (1, -8.5f));
+            Player[] p = Host.Armed(new[] { "Fire Rounds" }, (0, -5f), (1, 5f), (1, -8.5f));
             Host.Shoot(p[0], 5f, 0.5f);
             Host.Run(3.2f);
             // Twelve 0.25 s ticks of 1.75 after the bullet's 55.
@@ -49,7 +38,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void FireTrailAloneBurnsAtHalfRateAndDropsPatches()
         {
-            Player[] p = Armed(new[] { "Fire Trail" }, (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Fire Trail" }, (0, -5f), (1, 5f));
             Host.Shoot(p[0], 5f, 0.5f);
             Host.Run(0.5f);
             Assert.NotEmpty(Object.FindObjectsOfType<FirePatch>());
@@ -60,7 +49,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void CombustionExplodesOnTheBurningDeadAndChains()
         {
-            Player[] p = Armed(new[] { "Fire Rounds", "Combustion" }, (0, -10f), (1, 5f), (1, 8f), (1, 12f));
+            Player[] p = Host.Armed(new[] { "Fire Rounds", "Combustion" }, (0, -10f), (1, 5f), (1, 8f), (1, 12f));
             ElementStatus.For(p[1]).Ignite(p[0], 7f, 3f);
             ElementStatus.For(p[2]).Ignite(p[0], 7f, 3f);
             p[2].data.health = 10f;
@@ -75,7 +64,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void ArcRoundsHopsToTheNearestEnemiesInRange()
         {
-            Player[] p = Armed(new[] { "Arc Rounds" }, (0, -10f), (1, 5f), (1, 9f), (1, 11f), (1, 20f));
+            Player[] p = Host.Armed(new[] { "Arc Rounds" }, (0, -10f), (1, 5f), (1, 9f), (1, 11f), (1, 20f));
             Host.Shoot(p[0], 5f, 0.5f);
             Assert.Equal(100f - 55f * 0.35f, p[2].data.health, 2);
             Assert.Equal(100f, p[3].data.health);
@@ -85,7 +74,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void OverchargeStunsAndHurtsOnTheFifthHit()
         {
-            Player[] p = Armed(new[] { "Overcharge" }, (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Overcharge" }, (0, -5f), (1, 5f));
             Tough(p[1]);
             for (int i = 0; i < 4; i++) Host.Shoot(p[0], 5f, 0.5f);
             Assert.Equal(1000f - 4 * 55f, p[1].data.health, 1);
@@ -99,7 +88,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void FrostRoundsMakeTheGroundSlippery()
         {
-            Player[] p = Armed(new[] { "Frost Rounds" }, (0, -10f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Frost Rounds" }, (0, -10f), (1, 5f));
             Host.Shoot(p[0], 5f, 0.5f);
             p[1].data.input.move = 1f;
             Host.Run(Host.Frame * 2);
@@ -114,7 +103,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void BrainFreezeDelaysTheInputs()
         {
-            Player[] p = Armed(new[] { "Brain Freeze" }, (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Brain Freeze" }, (0, -5f), (1, 5f));
             Host.Shoot(p[0], 5f, 0.5f);
             p[1].data.input.move = 1f;
             float x = p[1].transform.position.x;
@@ -127,7 +116,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void ShatterHitsOnlyAnAlreadyChilledEnemyHarder()
         {
-            Player[] p = Armed(new[] { "Frost Rounds", "Shatter" }, (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Frost Rounds", "Shatter" }, (0, -5f), (1, 5f));
             Tough(p[1]);
             Host.Shoot(p[0], 5f, 0.5f);
             Assert.Equal(1000f - 55f, p[1].data.health, 1);
@@ -138,7 +127,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void VenomStacksAndBurstsOnTheFifth()
         {
-            Player[] p = Armed(new[] { "Venom Rounds" }, (0, -10f), (1, 5f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Venom Rounds" }, (0, -10f), (1, 5f), (1, 8f));
             Tough(p[1]);
             for (int i = 0; i < 5; i++) Host.Shoot(p[0], 5f, 0.5f);
             ElementStatus status = p[1].GetComponent<ElementStatus>();
@@ -153,7 +142,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void CorrosionSlowsReloadAndBlockAndRestoresThemExactly()
         {
-            Player[] p = Armed(new[] { "Corrosion" }, (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Corrosion" }, (0, -5f), (1, 5f));
             GunAmmo ammo = p[1].data.weaponHandler.gun.GetComponentInChildren<GunAmmo>();
             ammo.reloadTimeMultiplier = 1.2f;
             Host.Shoot(p[0], 5f, 0.5f);
@@ -168,7 +157,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void ContagionPassesTheStacksToTheNearestEnemyOnDeath()
         {
-            Player[] p = Armed(new[] { "Venom Rounds", "Contagion" }, (0, -10f), (1, 5f), (1, 12f), (1, 20f));
+            Player[] p = Host.Armed(new[] { "Venom Rounds", "Contagion" }, (0, -10f), (1, 5f), (1, 12f), (1, 20f));
             Tough(p[1]);
             Host.Shoot(p[0], 5f, 0.5f);
             Host.Shoot(p[0], 5f, 0.5f);
@@ -182,7 +171,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void RiftRoundsStabTheNearestEnemyFromAWallHit()
         {
-            Player[] p = Armed(new[] { "Rift Rounds" }, (0, -10f), (1, 5f), (1, 30f));
+            Player[] p = Host.Armed(new[] { "Rift Rounds" }, (0, -10f), (1, 5f), (1, 30f));
             Host.Shoot(p[0], 0f, -0.5f);
             Assert.Equal(100f - 55f * 0.3f, p[1].data.health, 2);
             Assert.Equal(100f, p[2].data.health);
@@ -262,7 +251,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void TicksHurtOnlyOnTheOwnersMachineAndNeverTheDead()
         {
-            Player[] p = Armed(new[] { "Fire Rounds" }, (0, -5f), (1, 5f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Fire Rounds" }, (0, -5f), (1, 5f), (1, 8f));
             ElementStatus.For(p[1]).Ignite(p[0], 7f, 3f);
             ElementStatus.For(p[2]).Ignite(p[0], 7f, 3f);
             p[2].data.view.IsMine = false;

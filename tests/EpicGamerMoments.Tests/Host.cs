@@ -69,6 +69,17 @@ namespace EpicGamerMoments.Tests
             return made;
         }
 
+        /// <summary>The game started on a floor; player 1 holds the cards; the point on.</summary>
+        public static Player[] Armed(string[] cards, params (int team, float x)[] players)
+        {
+            Player[] p = Floor(players);
+            Match.StartGame();
+            foreach (string card in cards) Match.Pick(p[0], card);
+            Match.PointStart();
+            Run(0.1f);
+            return p;
+        }
+
         public static void Kill(Player victim, Player by)
         {
             victim.data.healthHandler.CallTakeDamage(Vector2.up * (victim.data.health + 1f), victim.transform.position,

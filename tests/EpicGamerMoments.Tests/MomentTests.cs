@@ -13,20 +13,10 @@ namespace EpicGamerMoments.Tests
             Host.NewMatch();
         }
 
-        private static Player[] Duel(string card, params (int team, float x)[] players)
-        {
-            Player[] p = Host.Floor(players);
-            Match.StartGame();
-            Match.Pick(p[0], card);
-            Match.PointStart();
-            Host.Run(0.1f);
-            return p;
-        }
-
         [Fact]
         public void ClutchHealsAndSpeedsFireForFourSeconds()
         {
-            Player[] p = Duel("Clutch", (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Clutch" }, (0, -5f), (1, 5f));
             p[0].data.health = 25f;
             Host.Kill(p[1], p[0]);
             Host.Run(0.1f);
@@ -41,7 +31,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void LastBulletBoostsTheFinalRoundAndAKillOnEmptyReloads()
         {
-            Player[] p = Duel("Last Bullet", (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Last Bullet" }, (0, -5f), (1, 5f));
             Gun gun = p[0].data.weaponHandler.gun;
             Host.Shoot(p[0], 5f, 10f);
             Assert.Equal(1f, gun.damage, 4);
@@ -84,7 +74,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void HypeTrainStacksAttackSpeedAndMovePerKill()
         {
-            Player[] p = Duel("Hype Train", (0, -5f), (1, 5f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f), (1, 8f));
             Host.Kill(p[1], p[0]);
             Host.Kill(p[2], p[0]);
             Host.Run(0.1f);
@@ -98,7 +88,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void MainCharacterFiresOnceWhenLeftAloneAgainstTwo()
         {
-            Player[] p = Duel("Main Character", (0, -5f), (0, -7f), (1, 5f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Main Character" }, (0, -5f), (0, -7f), (1, 5f), (1, 8f));
             p[0].data.block.counter = 0f;
             Host.Kill(p[1], p[2]);
             Host.Run(0.1f);
@@ -114,7 +104,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void LowDiffStacksDamageAfterACleanPoint()
         {
-            Player[] p = Duel("Low Diff", (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Low Diff" }, (0, -5f), (1, 5f));
             Match.PointEnd();
             Host.Run(0.1f);
             Assert.True(Host.OnScreen("LOW DIFF"));
@@ -130,7 +120,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void ComebackKidGrowsWithTheLossStreak()
         {
-            Player[] p = Duel("Comeback Kid", (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Comeback Kid" }, (0, -5f), (1, 5f));
             for (int i = 0; i < 2; i++)
             {
                 Host.Kill(p[0], p[1]);
@@ -151,7 +141,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void GravityCrushPullsEnemiesInAndHurtsByDistance()
         {
-            Player[] p = Duel("Gravity Crush", (0, -10f), (1, 2f), (1, -3f), (1, 20f));
+            Player[] p = Host.Armed(new[] { "Gravity Crush" }, (0, -10f), (1, 2f), (1, -3f), (1, 20f));
             Host.AimAt(p[0], 0f, 0.5f);
             p[3].data.block.TryBlock();
             Host.Block(p[0]);
@@ -168,7 +158,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void GravityCrushIsParriedByARecentBlock()
         {
-            Player[] p = Duel("Gravity Crush", (0, -10f), (1, 2f));
+            Player[] p = Host.Armed(new[] { "Gravity Crush" }, (0, -10f), (1, 2f));
             Host.AimAt(p[0], 0f, 0.5f);
             Host.Block(p[0]);
             Host.Block(p[1]);
@@ -181,7 +171,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void GravityWellPinsSlowsStopsJumpsAndSlamsTheAirborne()
         {
-            Player[] p = Duel("Gravity Well", (0, -10f), (1, 2f), (1, -2f));
+            Player[] p = Host.Armed(new[] { "Gravity Well" }, (0, -10f), (1, 2f), (1, -2f));
             p[2].data.input.tapJump = true;
             Host.Run(0.06f);
             Assert.False(p[2].data.isGrounded);
@@ -204,7 +194,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void BuffsRevertExactlyOnDeathAndWhenTheTrackerGoes()
         {
-            Player[] p = Duel("Hype Train", (0, -5f), (1, 5f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f), (1, 8f));
             Host.Kill(p[1], p[0]);
             p[0].data.stats.movementSpeed += 0.5f;
             Host.Kill(p[0], p[2]);
@@ -222,7 +212,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void SelfAndTeamKillsGrantNothing()
         {
-            Player[] p = Duel("Hype Train", (0, -5f), (0, -8f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (0, -8f), (1, 5f));
             Host.Kill(p[1], p[0]);
             p[0].data.health = 50f;
             p[0].data.healthHandler.CallTakeDamage(Vector2.up * 1f, Vector2.zero, null, p[0]);
@@ -233,7 +223,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void RemovingACardFloorsTheCountAtZero()
         {
-            Player[] p = Duel("Hype Train", (0, -5f), (1, 5f));
+            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f));
             MomentsTracker tracker = p[0].GetComponent<MomentsTracker>();
             tracker.RemoveCard(Moment.HypeTrain);
             tracker.RemoveCard(Moment.HypeTrain);

@@ -15,23 +15,12 @@ namespace EpicGamerMoments.Tests
             Host.NewMatch();
         }
 
-        /// <summary>The game started on a floor; player 1 holds the cards; the point on.</summary>
-        private static Player[] Armed(string[] cards, params (int team, float x)[] players)
-        {
-            Player[] p = Host.Floor(players);
-            Match.StartGame();
-            foreach (string card in cards) Match.Pick(p[0], card);
-            Match.PointStart();
-            Host.Run(0.1f);
-            return p;
-        }
-
         [Fact]
         public void TectonicGripDragsThePieceUnderTheCursorUntilPointEnd()
         {
             ChallengeState.RPC_Sync(true, 0);
             GameObject rock = Match.AddBox("Rock", 0f, 3f, 2f, 2f);
-            Player[] p = Armed(new[] { "Tectonic Grip" }, (0, -10f), (1, 10f));
+            Player[] p = Host.Armed(new[] { "Tectonic Grip" }, (0, -10f), (1, 10f));
             Host.AimAt(p[0], 0.5f, 3f);
             Host.Block(p[0]);
             Host.AimAt(p[0], 4.5f, 6f);
@@ -58,7 +47,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void RaiseEarthMakesAPlatformToStandOnThatShakesInPlaceAndCrumbles()
         {
-            Player[] p = Armed(new[] { "Raise Earth" }, (0, -10f), (1, 3f));
+            Player[] p = Host.Armed(new[] { "Raise Earth" }, (0, -10f), (1, 3f));
             Host.AimAt(p[0], 3f, 4f);
             Host.Block(p[0]);
             EarthPlatform platform = Object.FindObjectsOfType<EarthPlatform>().Single();
@@ -97,7 +86,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void SkywardFliesOnFuelThenGlidesAndRefillsOnLanding()
         {
-            Player[] p = Armed(new[] { "Skyward" }, (0, 0f));
+            Player[] p = Host.Armed(new[] { "Skyward" }, (0, 0f));
             p[0].data.input.holdJump = true;
             // Each physics step sets the climb (or caps the fall), then the body's gravity acts.
             Host.Run(1f);
@@ -119,7 +108,7 @@ namespace EpicGamerMoments.Tests
         {
             ChallengeState.RPC_Sync(true, 0);
             GameObject ball = Match.AddBall("Ball", -20f, 0.5f, 0.5f);
-            Player[] p = Armed(new[] { "Gale Throw" }, (0, -25f), (1, 25f));
+            Player[] p = Host.Armed(new[] { "Gale Throw" }, (0, -25f), (1, 25f));
             Host.AimAt(p[0], -20f, 1f);
             Host.Block(p[0]);
             Host.AimAt(p[0], -20f, 2.3f);
@@ -139,7 +128,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void UpdraftLaunchesNearbyEnemiesOnAJump()
         {
-            Player[] p = Armed(new[] { "Updraft" }, (0, 0f), (1, 3f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Updraft" }, (0, 0f), (1, 3f), (1, 8f));
             p[0].data.input.tapJump = true;
             Host.Run(Host.Frame * 2);
             Assert.InRange(p[1].data.playerVel.Velocity.y, 21f, 22f);
@@ -151,7 +140,7 @@ namespace EpicGamerMoments.Tests
         {
             ChallengeState.RPC_Sync(true, 0);
             GameObject ledge = Match.AddBox("Ledge", 10f, 3f, 4f, 1f);
-            Player[] p = Armed(new[] { "Unmake", "Into the Void" }, (0, -10f), (1, 0f));
+            Player[] p = Host.Armed(new[] { "Unmake", "Into the Void" }, (0, -10f), (1, 0f));
             p[1].transform.position = new Vector3(10f, 4f, 0f);
             Host.Run(0.3f);
             Assert.True(p[1].data.isGrounded);
