@@ -189,7 +189,7 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void BouncedKillsCountForBounceLordAndTrickShot()
         {
-            Player[] p = Game(new[] { (0, -5f), (1, 5f) }, (0, "Bounce Lord"));
+            Player[] p = Game(new[] { (0, -5f), (1, 5f), (1, 0.3f) }, (0, "Bounce Lord"));
             Match.AddBox("Ceiling", 0f, 6f, 60f, 2f);
             p[1].data.health = 10f;
             Host.Shoot(p[0], 0f, 5f);
@@ -197,6 +197,13 @@ namespace EpicGamerMoments.Tests
             Assert.True(p[1].data.dead);
             Assert.Equal(1, Progress(p[0], ChallengeId.BounceLord));
             Assert.Equal(0, Progress(p[0], ChallengeId.TrickShot));
+
+            // Off the ceiling, then the floor, then into the enemy.
+            p[2].data.health = 10f;
+            Host.Shoot(p[0], -4f, 2.5f);
+            Host.Run(0.2f);
+            Assert.True(p[2].data.dead);
+            Assert.Equal(1, Progress(p[0], ChallengeId.TrickShot));
         }
 
         [Fact]
