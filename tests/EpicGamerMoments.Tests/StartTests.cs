@@ -37,6 +37,9 @@ namespace EpicGamerMoments.Tests
                 GameModeHooks.HookPickStart, GameModeHooks.HookPickEnd })
                 Assert.Equal(1, GameModeManager.HookCount(hook));
 
+            Assert.Equal(new[] { "Valtemex" }, UnboundLib.Unbound.Credits[EpicGamerPlugin.ModName]);
+            Assert.Contains(EpicGamerPlugin.ModName, UnboundLib.Unbound.MenuNames);
+
             string[] lines = File.ReadAllLines(Host.ConfigFile);
             Assert.Contains("[Challenges]", lines);
             Assert.Contains("Enabled = false", lines);
