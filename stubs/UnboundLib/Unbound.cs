@@ -60,15 +60,18 @@ namespace UnboundLib
         /// <summary>Calls the [UnboundRPC] method on every machine; on one machine, here.</summary>
         public static void RPC(Type targetType, string methodName, params object[] data) => Find(targetType, methodName).Invoke(null, data);
 
-        private static readonly HashSet<string> unsent = new HashSet<string>();
+        /// <summary>The last data sent to the other machines, by "Type.Method".</summary>
+        internal static readonly Dictionary<string, object[]> Sent = new Dictionary<string, object[]>();
 
         /// <summary>Calls the [UnboundRPC] method on the other machines; there are none here, which
         /// the log says once for each method.</summary>
         public static void RPC_Others(Type targetType, string methodName, params object[] data)
         {
             Find(targetType, methodName);
-            if (unsent.Add(targetType.Name + "." + methodName))
-                Console.WriteLine($"[Info   :UnboundLib] RPC_Others {targetType.Name}.{methodName}: no other machine in the room");
+            string key = targetType.Name + "." + methodName;
+            if (!Sent.ContainsKey(key))
+                Console.WriteLine($"[Info   :UnboundLib] RPC_Others {key}: no other machine in the room");
+            Sent[key] = data;
         }
 
         private static MethodInfo Find(Type targetType, string methodName) =>

@@ -57,12 +57,15 @@ namespace EpicGamerMoments.Tests
                 PhotonNetwork.OfflineMode = false;
                 PhotonNetwork.InRoom = true;
                 PhotonNetwork.IsMasterClient = false;
+                NetworkingManager.Sent.Remove("ChallengeState.RPC_Sync");
                 ChallengeState.Toggle();
+                Unbound.RunHandshakes();
                 Assert.False(ChallengeState.Enabled);
+                Assert.False(NetworkingManager.Sent.ContainsKey("ChallengeState.RPC_Sync"));
 
                 PhotonNetwork.IsMasterClient = true;
                 Unbound.RunHandshakes();
-                Assert.True(Host.Logged("RPC_Others ChallengeState.RPC_Sync"));
+                Assert.Equal(new object[] { false, 1 << (int)ChallengeId.Untouchable }, NetworkingManager.Sent["ChallengeState.RPC_Sync"]);
             }
             finally
             {
@@ -152,17 +155,6 @@ namespace EpicGamerMoments.Tests
         }
 
         [Fact]
-        public void KillsCountForRampageAndLowHealthKillsForSerialClutcherEvenWithClutch()
-        {
-            Player[] p = Game(new[] { (0, -5f), (1, 5f) }, (0, "Clutch"));
-            p[0].data.health = 20f;
-            Host.Kill(p[1], p[0]);
-            Assert.Equal(1, Progress(p[0], ChallengeId.Rampage));
-            Assert.Equal(1, Progress(p[0], ChallengeId.SerialClutcher));
-            Assert.Equal(100f, p[0].data.health);
-        }
-
-        [Fact]
         public void PointsCountForPacifistUnderdogAndMarathon()
         {
             Player[] p = Game(new[] { (0, -5f), (1, 5f) });
@@ -236,7 +228,8 @@ namespace EpicGamerMoments.Tests
         {
             Player[] p = Game(new[] { (0, -10f), (1, 5f), (1, 8f), (1, 10f) },
                 (0, "Fire Rounds"), (0, "Pyromaniac"), (0, "Arc Rounds"), (0, "Overcharge"), (0, "Overload"),
-                (0, "Frost Rounds"), (0, "Cold Blooded"), (0, "Venom Rounds"), (0, "Plague Doctor"));
+                (0, "Frost Rounds"), (0, "Cold Blooded"), (0, "Venom Rounds"), (0, "Plague Doctor"),
+                (0, "Raise Earth"), (0, "Landslide"), (0, "Unmake"), (0, "Into the Void"));
             foreach (Player q in p.Skip(1)) q.data.health = q.data.maxHealth = 1000f;
             Assert.Equal(7f * 1.5f, TordeMex.Elements.ElementHits.BurnDps(p[0]), 3);
             for (int i = 0; i < 4; i++) Host.Shoot(p[0], 5f, 0.5f);
@@ -249,6 +242,15 @@ namespace EpicGamerMoments.Tests
             Assert.Equal(before, p[1].data.health);
             Host.Run(3f);
             Assert.True(status.Chilled);
+
+            // Landslide raises a platform half again as wide; Into the Void erases 3 units around the aim.
+            GameObject ledge = Match.AddBox("Ledge", 0f, 8f, 1f, 1f);
+            GameObject near = Match.AddBox("Near", 2.5f, 8f, 1f, 1f);
+            Host.AimAt(p[0], 0f, 8f);
+            Host.Block(p[0]);
+            Assert.Equal(4f * 1.5f, Object.FindObjectsOfType<TordeMex.Elements.EarthPlatform>().Single().GetComponent<BoxCollider2D>().size.x, 3);
+            Host.Run(1f);
+            Assert.False(ledge.activeSelf || near.activeSelf);
         }
 
         [Fact]

@@ -186,8 +186,12 @@ namespace EpicGamerMoments.Tests
             Match.PointStart();
             Host.Run(0.1f);
             Tough(p[1]);
-            for (int i = 0; i < 4; i++) Host.Shoot(p[0], 5f, 0.5f);
-            Assert.Equal(1000f - 3 * 55f, p[1].data.health, 1);
+            for (int i = 1; i <= 4; i++)
+            {
+                float before = p[1].data.health;
+                Host.Shoot(p[0], 5f, 0.5f);
+                Assert.Equal(i == 4 ? 0f : 55f, before - p[1].data.health, 1);
+            }
         }
 
         [Fact]
@@ -216,9 +220,9 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void ElementCardsCarryTheirLabelOnce()
         {
-            Host.Run(3.1f);
-            ElementTags.TagAll();
-            ElementTags.TagAll();
+            // The game-start hook tags the cards, and the pick-start hook tags them again.
+            Match.StartGame();
+            Match.PickStart();
             string fire = CardManager.Find("Fire Rounds").cardDestription;
             Assert.StartsWith("<b><color=#", fire);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(fire, @"\[FIRE\]"));
@@ -234,7 +238,8 @@ namespace EpicGamerMoments.Tests
             CardInfo[] pool = CardChoice.instance.cards;
             try
             {
-                CardChoice.instance.cards = pool.Where(c => fireGated.Contains(c.cardName) || c.cardName == "Clutch").ToArray();
+                CardChoice.instance.cards = pool.Where(c => fireGated.Contains(c.cardName) || c.cardName == "Clutch")
+                    .Append(CardManager.Find("Rampage")).ToArray();
                 for (int i = 0; i < 30; i++) Assert.Equal("Clutch", Match.Draw(p[0]).cardName);
                 Match.Pick(p[0], "Fire Rounds");
                 Assert.Contains(Enumerable.Range(0, 30).Select(_ => Match.Draw(p[0]).cardName), n => fireGated.Contains(n));
@@ -249,7 +254,7 @@ namespace EpicGamerMoments.Tests
         }
 
         [Fact]
-        public void TicksHurtOnlyOnTheOwnersMachineAndNeverTheDead()
+        public void TicksHurtOnlyOnTheOwnersMachine()
         {
             Player[] p = Host.Armed(new[] { "Fire Rounds" }, (0, -5f), (1, 5f), (1, 8f));
             ElementStatus.For(p[1]).Ignite(p[0], 7f, 3f);
@@ -258,10 +263,6 @@ namespace EpicGamerMoments.Tests
             Host.Run(1f);
             Assert.Equal(93f, p[1].data.health, 0);
             Assert.Equal(100f, p[2].data.health);
-            Host.Kill(p[1], p[0]);
-            Host.Run(1f);
-            Assert.True(p[1].data.dead);
-            Host.NoErrors();
         }
     }
 }

@@ -20,19 +20,29 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void GameStartClearsTheBannerAndPickHooksFlagThePickPhase()
         {
-            Host.Floor((0, -5f), (1, 5f));
+            ChallengeState.RPC_Sync(true, 0);
+            Player[] p = Host.Armed(new[] { "Low Diff" }, (0, -5f), (1, 5f));
             MomentBanner.Show("OLD NEWS", null, Color.white);
+            Host.Kill(p[1], p[0]);
+            Match.PointEnd();
             Host.Run(0.1f);
             Assert.Contains("OLD NEWS", GUI.Drawn);
+            Assert.Contains("Rampage", GUI.Drawn);
 
             Match.StartGame();
             Host.Run(0.1f);
             Assert.DoesNotContain("OLD NEWS", GUI.Drawn);
+            Assert.DoesNotContain("Rampage", GUI.Drawn);
+            // The clean point's Low Diff stack ended with the old game.
+            Match.Pick(p[0], "Low Diff");
+            Match.PointStart();
+            Assert.Equal(1f, p[0].data.weaponHandler.gun.damage, 4);
 
             Match.PickStart();
             Assert.True(ChallengeHud.PickPhase);
             Match.PickEnd();
             Assert.False(ChallengeHud.PickPhase);
+            ChallengeState.RPC_Sync(false, 0);
         }
 
         [Fact]
@@ -86,6 +96,7 @@ namespace EpicGamerMoments.Tests
             Assert.Equal(100f, p[0].data.health);
             Assert.True(p[2].data.health <= 85f);
             Assert.Equal(1, p[0].GetComponent<ChallengeTracker>().Progress(ChallengeId.Rampage));
+            Assert.Equal(1, p[0].GetComponent<ChallengeTracker>().Progress(ChallengeId.SerialClutcher));
             ChallengeState.RPC_Sync(false, 0);
         }
 

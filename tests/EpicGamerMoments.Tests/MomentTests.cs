@@ -69,12 +69,24 @@ namespace EpicGamerMoments.Tests
             Host.Shoot(p[0], -5f, 0.5f);
             Assert.True(block.counter < block.Cooldown);
             Host.NoErrors();
+
+            // Four copies refund once a second, but a refund exactly a second on shows no banner.
+            for (int i = 0; i < 3; i++) Match.Pick(p[1], "Parry God");
+            Host.Run(3f);
+            Engine.Step(System.MathF.Ceiling(Time.time) - Time.time);
+            block.BlockProjectileAction(null, Vector3.left, p[1].transform.position);
+            Engine.Step(1f);
+            block.counter = 0f;
+            block.BlockProjectileAction(null, Vector3.left, p[1].transform.position);
+            Assert.True(block.counter >= block.Cooldown);
+            Host.Run(2f);
+            Assert.False(Host.OnScreen("PARRIED!"));
         }
 
         [Fact]
         public void HypeTrainStacksAttackSpeedAndMovePerKill()
         {
-            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f), (1, 8f));
+            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f), (1, 8f), (1, 10f), (1, 12f), (1, 14f), (1, 16f));
             Host.Kill(p[1], p[0]);
             Host.Kill(p[2], p[0]);
             Host.Run(0.1f);
@@ -83,6 +95,10 @@ namespace EpicGamerMoments.Tests
             Assert.Equal(1f, p[0].data.weaponHandler.gun.damage, 4);
             Host.Run(1.8f);
             Assert.True(Host.OnScreen("HYPE TRAIN x2"));
+
+            // The train stops growing at five kills.
+            for (int i = 3; i <= 6; i++) Host.Kill(p[i], p[0]);
+            Assert.Equal(Mathf.Pow(1.1f, 5f), p[0].data.stats.movementSpeed, 4);
         }
 
         [Fact]
@@ -143,7 +159,6 @@ namespace EpicGamerMoments.Tests
         {
             Player[] p = Host.Armed(new[] { "Gravity Crush" }, (0, -10f), (1, 2f), (1, -3f), (1, 20f));
             Host.AimAt(p[0], 0f, 0.5f);
-            p[3].data.block.TryBlock();
             Host.Block(p[0]);
             Host.Run(1f);
 
@@ -221,14 +236,15 @@ namespace EpicGamerMoments.Tests
         }
 
         [Fact]
-        public void RemovingACardFloorsTheCountAtZero()
+        public void ANewGameTakesTheCardAway()
         {
-            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f));
-            MomentsTracker tracker = p[0].GetComponent<MomentsTracker>();
-            tracker.RemoveCard(Moment.HypeTrain);
-            tracker.RemoveCard(Moment.HypeTrain);
-            tracker.AddCard(Moment.HypeTrain);
+            Player[] p = Host.Armed(new[] { "Hype Train" }, (0, -5f), (1, 5f), (1, 8f));
+            Match.StartGame();
+            Match.PointStart();
             Host.Kill(p[1], p[0]);
+            Assert.Equal(1f, p[0].data.stats.movementSpeed, 4);
+            Match.Pick(p[0], "Hype Train");
+            Host.Kill(p[2], p[0]);
             Assert.Equal(1.1f, p[0].data.stats.movementSpeed, 4);
         }
 

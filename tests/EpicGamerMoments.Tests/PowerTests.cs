@@ -81,6 +81,13 @@ namespace EpicGamerMoments.Tests
             Host.Run(0.1f);
             Host.Shoot(p[0], p[1].transform.position.x + 3f, 0.5f);
             Assert.Equal(100f - 55f * 0.6f - 55f, p[1].data.health, 2);
+
+            // Stone again only after a full second standing still.
+            p[1].data.input.move = 0f;
+            p[1].data.health = 100f;
+            Host.Run(0.5f);
+            Host.Shoot(p[0], p[1].transform.position.x + 3f, 0.5f);
+            Assert.Equal(100f - 55f, p[1].data.health, 2);
         }
 
         [Fact]
@@ -133,6 +140,16 @@ namespace EpicGamerMoments.Tests
             Host.Run(Host.Frame * 2);
             Assert.InRange(p[1].data.playerVel.Velocity.y, 21f, 22f);
             Assert.Equal(0f, p[2].data.playerVel.Velocity.y, 1);
+
+            // A second jump within 0.35 s sends no gust; one after it does.
+            Host.Run(0.1f);
+            p[0].data.input.tapJump = true;
+            Host.Run(Host.Frame * 2);
+            Assert.True(p[1].data.playerVel.Velocity.y < 20f);
+            Host.Run(0.2f);
+            p[0].data.input.tapJump = true;
+            Host.Run(Host.Frame);
+            Assert.InRange(p[1].data.playerVel.Velocity.y, 21f, 22f);
         }
 
         [Fact]
