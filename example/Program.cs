@@ -24,7 +24,6 @@ internal static class Program
 
     private static int Main(string[] args)
     {
-        BepInEx.Paths.ConfigPath = Path.Combine(Directory.GetCurrentDirectory(), "BepInEx", "config");
         Match.Boot();
         var manager = new GameObject("BepInEx_Manager");
         UnityEngine.Object.DontDestroyOnLoad(manager);
@@ -115,6 +114,9 @@ internal static class Program
                 Player aimer = P(w[1]);
                 aimer.data.input.aimPoint = new Vector3(F(w[2]), F(w[3]), 0f);
                 Engine.MoveMouse(MainCam.instance.cam.WorldToScreenPoint(aimer.data.input.aimPoint));
+                return true;
+            case "pad":
+                P(w[1]).data.playerActions.Device = w[2] == "on" ? new InControl.InputDevice() : null;
                 return true;
             case "move":
                 P(w[1]).data.input.move = F(w[2]);
@@ -282,7 +284,6 @@ internal static class Program
         var canvas = new GameObject("CardCanvas", typeof(Canvas));
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(300f, 420f);
         GameObject art = UnityEngine.Object.Instantiate(card.cardArt, canvas.transform);
-        art.SetActive(true);
         Step();
         Graphic[] parts = art.GetComponentsInChildren<Graphic>(true);
         string[] before = parts.Select(Pose).ToArray();

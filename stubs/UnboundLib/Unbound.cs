@@ -124,12 +124,9 @@ namespace UnboundLib.GameModes
             if (!hooks.TryGetValue(key, out var list)) return;
             foreach (var hook in list.ToArray())
             {
-                var stack = new Stack<IEnumerator>();
-                stack.Push(hook(handler));
-                while (stack.Count > 0)
+                IEnumerator run = hook(handler);
+                while (run.MoveNext())
                 {
-                    if (!stack.Peek().MoveNext()) stack.Pop();
-                    else if (stack.Peek().Current is IEnumerator nested) stack.Push(nested);
                 }
             }
         }

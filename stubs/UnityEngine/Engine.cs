@@ -37,6 +37,8 @@ namespace UnityEngine
         /// <summary>Runs one frame of dt seconds.</summary>
         public static void Step(float dt)
         {
+            // Destroy calls made between frames (by the host's hooks) are carried out before any Update.
+            FlushDestroyed();
             Time.deltaTime = dt;
             Time.fixedDeltaTime = dt;
             Time.unscaledDeltaTime = dt;

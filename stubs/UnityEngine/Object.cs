@@ -64,14 +64,7 @@ namespace UnityEngine
 
         /// <summary>Copies an object with its children and components under a parent, as the game
         /// does when it shows a card's art.</summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            GameObject copy = GameObject.Clone(source, parent);
-            if (original is GameObject) return copy as T;
-            int index = source.components.IndexOf((Component)(object)original);
-            return copy.components[index] as T;
-        }
+        public static GameObject Instantiate(GameObject original, Transform parent) => GameObject.Clone(original, parent);
 
         public override string ToString() => name;
     }
@@ -273,41 +266,23 @@ namespace UnityEngine
 
     public sealed class Coroutine
     {
-        private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        private readonly IEnumerator routine;
         private float resumeAt = -1f;
 
         internal Coroutine(IEnumerator routine)
         {
-            stack.Push(routine);
+            this.routine = routine;
         }
 
-        internal bool Done => stack.Count == 0;
+        internal bool Done { get; private set; }
 
         /// <summary>Runs the routine to its next yield, unless it is still waiting.</summary>
         internal void Advance()
         {
-            if (resumeAt >= 0f && Time.unscaledTime < resumeAt) return;
+            if (Done || (resumeAt >= 0f && Time.unscaledTime < resumeAt)) return;
             resumeAt = -1f;
-            while (stack.Count > 0)
-            {
-                IEnumerator top = stack.Peek();
-                if (!top.MoveNext())
-                {
-                    stack.Pop();
-                    continue;
-                }
-                if (top.Current is WaitForSecondsRealtime wait)
-                {
-                    resumeAt = Time.unscaledTime + wait.seconds;
-                    return;
-                }
-                if (top.Current is IEnumerator nested)
-                {
-                    stack.Push(nested);
-                    continue;
-                }
-                return;
-            }
+            if (!routine.MoveNext()) Done = true;
+            else if (routine.Current is WaitForSecondsRealtime wait) resumeAt = Time.unscaledTime + wait.seconds;
         }
     }
 

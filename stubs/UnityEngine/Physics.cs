@@ -39,9 +39,7 @@ namespace UnityEngine
 
     public enum RigidbodyType2D
     {
-        Dynamic,
-        Kinematic,
-        Static
+        Dynamic
     }
 
     /// <summary>A body that moves by its velocity under gravity each frame (the host's physics step).</summary>

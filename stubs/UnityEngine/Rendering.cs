@@ -250,20 +250,18 @@ namespace UnityEngine
         /// <summary>The text labels drawn this frame, in order.</summary>
         public static readonly List<string> Drawn = new List<string>();
 
-        /// <summary>How many textures were drawn this frame.</summary>
-        public static int TexturesDrawn { get; private set; }
-
         public static Color color { get; set; } = Color.white;
         public static GUISkin skin { get; } = new GUISkin();
 
         public static void Label(Rect position, string text, GUIStyle style) => Drawn.Add(text);
 
-        public static void DrawTexture(Rect position, Texture image) => TexturesDrawn++;
+        public static void DrawTexture(Rect position, Texture image)
+        {
+        }
 
         internal static void BeginFrame()
         {
             Drawn.Clear();
-            TexturesDrawn = 0;
             color = Color.white;
         }
     }

@@ -172,6 +172,14 @@ namespace EpicGamerMoments.Tests
             Match.PointEnd();
             Host.Run(0.1f);
             Assert.True(ledge.activeSelf);
+
+            // A piece still collapsing when the point ends comes back at its full size.
+            Match.PointStart();
+            Host.Run(4f);
+            Host.Block(p[0]);
+            Match.PointEnd();
+            Host.Run(Host.Frame);
+            Assert.Equal(Vector3.one, ledge.transform.localScale);
         }
     }
 }
