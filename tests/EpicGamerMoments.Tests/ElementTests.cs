@@ -180,17 +180,13 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void HollowLetsEveryFourthHitThrough()
         {
-            Player[] p = Host.Floor((0, -5f), (1, 5f));
-            Match.StartGame();
-            Match.Pick(p[1], "Hollow");
-            Match.PointStart();
-            Host.Run(0.1f);
-            Tough(p[1]);
+            Player[] p = Host.Armed(new[] { "Hollow" }, (1, 5f), (0, -5f));
+            Tough(p[0]);
             for (int i = 1; i <= 4; i++)
             {
-                float before = p[1].data.health;
-                Host.Shoot(p[0], 5f, 0.5f);
-                Assert.Equal(i == 4 ? 0f : 55f, before - p[1].data.health, 1);
+                float before = p[0].data.health;
+                Host.Shoot(p[1], 5f, 0.5f);
+                Assert.Equal(i == 4 ? 0f : 55f, before - p[0].data.health, 1);
             }
         }
 

@@ -48,14 +48,8 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void PointEndClearsPinsAndElementState()
         {
-            Player[] p = Host.Floor((0, -5f), (1, 0f));
-            Match.StartGame();
-            Match.Pick(p[0], "Gravity Well");
-            Match.Pick(p[0], "Fire Rounds");
-            Match.PointStart();
-            Host.Run(0.1f);
-            p[0].data.input.aimPoint = new Vector3(0f, 0.5f, 0f);
-            Engine.MoveMouse(MainCam.instance.cam.WorldToScreenPoint(new Vector3(0f, 0.5f, 0f)));
+            Player[] p = Host.Armed(new[] { "Gravity Well", "Fire Rounds" }, (0, -5f), (1, 0f));
+            Host.AimAt(p[0], 0f, 0.5f);
             p[0].data.input.tapBlock = true;
             p[0].data.input.tapShoot = true;
             Host.Run(0.5f);
@@ -79,13 +73,7 @@ namespace EpicGamerMoments.Tests
         public void PlayerDiedReachesMomentsChallengesAndElementDeaths()
         {
             ChallengeState.RPC_Sync(true, 0);
-            Player[] p = Host.Floor((0, -5f), (1, 5f), (1, 7f));
-            Match.StartGame();
-            Match.Pick(p[0], "Clutch");
-            Match.Pick(p[0], "Fire Rounds");
-            Match.Pick(p[0], "Combustion");
-            Match.PointStart();
-            Host.Run(0.1f);
+            Player[] p = Host.Armed(new[] { "Clutch", "Fire Rounds", "Combustion" }, (0, -5f), (1, 5f), (1, 7f));
             p[0].data.health = 20f;
             ElementStatus.For(p[1]).Ignite(p[0], 7f, 3f);
             Host.Run(0.1f);

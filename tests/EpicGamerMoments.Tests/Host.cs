@@ -59,16 +59,6 @@ namespace EpicGamerMoments.Tests
             return players.Select(p => Match.AddPlayer(p.team, p.x, 0.5f)).ToArray();
         }
 
-        /// <summary>The game started with these players, and the first point on.</summary>
-        public static Player[] Game(params (int team, float x)[] players)
-        {
-            Player[] made = Floor(players);
-            Match.StartGame();
-            Match.PointStart();
-            Run(0.1f);
-            return made;
-        }
-
         /// <summary>The game started on a floor; player 1 holds the cards; the point on.</summary>
         public static Player[] Armed(string[] cards, params (int team, float x)[] players)
         {

@@ -52,32 +52,28 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void ParryGodRefundsTheBlockOncePerWindow()
         {
-            Player[] p = Host.Floor((1, 5f), (0, -5f));
-            Match.StartGame();
-            Match.Pick(p[1], "Parry God");
-            Match.PointStart();
-            Host.Run(0.1f);
-            Block block = p[1].data.block;
+            Player[] p = Host.Armed(new[] { "Parry God" }, (0, -5f), (1, 5f));
+            Block block = p[0].data.block;
 
-            Host.Block(p[1]);
-            Host.Shoot(p[0], -5f, 0.5f);
-            Assert.Equal(100f, p[1].data.health);
+            Host.Block(p[0]);
+            Host.Shoot(p[1], -5f, 0.5f);
+            Assert.Equal(100f, p[0].data.health);
             Assert.True(block.counter >= block.Cooldown);
             Assert.True(Host.OnScreen("PARRIED!"));
 
-            Host.Block(p[1]);
-            Host.Shoot(p[0], -5f, 0.5f);
+            Host.Block(p[0]);
+            Host.Shoot(p[1], -5f, 0.5f);
             Assert.True(block.counter < block.Cooldown);
             Host.NoErrors();
 
             // Four copies refund once a second, but a refund exactly a second on shows no banner.
-            for (int i = 0; i < 3; i++) Match.Pick(p[1], "Parry God");
+            for (int i = 0; i < 3; i++) Match.Pick(p[0], "Parry God");
             Host.Run(3f);
             Engine.Step(System.MathF.Ceiling(Time.time) - Time.time);
-            block.BlockProjectileAction(null, Vector3.left, p[1].transform.position);
+            block.BlockProjectileAction(null, Vector3.left, p[0].transform.position);
             Engine.Step(1f);
             block.counter = 0f;
-            block.BlockProjectileAction(null, Vector3.left, p[1].transform.position);
+            block.BlockProjectileAction(null, Vector3.left, p[0].transform.position);
             Assert.True(block.counter >= block.Cooldown);
             Host.Run(2f);
             Assert.False(Host.OnScreen("PARRIED!"));

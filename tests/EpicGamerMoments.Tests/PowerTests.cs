@@ -69,25 +69,22 @@ namespace EpicGamerMoments.Tests
         [Fact]
         public void StoneSkinCutsDamageWhileStillAndNotWhileMoving()
         {
-            Player[] p = Host.Floor((0, -5f), (1, 5f));
-            Match.StartGame();
-            Match.Pick(p[1], "Stone Skin");
-            Match.PointStart();
-            Host.Run(1.3f);
-            Host.Shoot(p[0], 5f, 0.5f);
-            Assert.Equal(100f - 55f * 0.6f, p[1].data.health, 2);
+            Player[] p = Host.Armed(new[] { "Stone Skin" }, (1, 5f), (0, -5f));
+            Host.Run(0.8f);
+            Host.Shoot(p[1], 5f, 0.5f);
+            Assert.Equal(100f - 55f * 0.6f, p[0].data.health, 2);
 
-            p[1].data.input.move = 1f;
+            p[0].data.input.move = 1f;
             Host.Run(0.1f);
-            Host.Shoot(p[0], p[1].transform.position.x + 3f, 0.5f);
-            Assert.Equal(100f - 55f * 0.6f - 55f, p[1].data.health, 2);
+            Host.Shoot(p[1], p[0].transform.position.x + 3f, 0.5f);
+            Assert.Equal(100f - 55f * 0.6f - 55f, p[0].data.health, 2);
 
             // Stone again only after a full second standing still.
-            p[1].data.input.move = 0f;
-            p[1].data.health = 100f;
+            p[0].data.input.move = 0f;
+            p[0].data.health = 100f;
             Host.Run(0.5f);
-            Host.Shoot(p[0], p[1].transform.position.x + 3f, 0.5f);
-            Assert.Equal(100f - 55f, p[1].data.health, 2);
+            Host.Shoot(p[1], p[0].transform.position.x + 3f, 0.5f);
+            Assert.Equal(100f - 55f, p[0].data.health, 2);
         }
 
         [Fact]
