@@ -40,8 +40,8 @@ namespace TordeMex.Art
         // drips appear only where the shield has eaten away
         float gone = 1f - p * 0.85f;
         // 90° is the ring's top, and 90 - gone*360 follows the fill's end. Drips step 12° apart
-        // into the gap, at radius 0.57, about half the 1.15 ring.
-        float a = (90f - gone * 360f + i * 12f) * Mathf.Deg2Rad;
+        // on past it, clockwise into the gap, at radius 0.57, about half the 1.15 ring.
+        float a = (90f - gone * 360f - i * 12f) * Mathf.Deg2Rad;
         float fall = Cycle(0.9f, i / 5f);
         Place(drips[i], Mathf.Cos(a) * 0.57f, 0.1f + Mathf.Sin(a) * 0.57f - fall * 0.3f, 0.06f, 0.08f);
         CardArtAnimator.Tint(drips[i], Pal.Toxic, 1f - fall);

@@ -22,8 +22,9 @@ namespace TordeMex.Art
       diskFront = I(ArtSprites.Ring, new Color(1f, 0.7f, 0.4f));
       diskFront.type = Image.Type.Filled;
       diskFront.fillMethod = Image.FillMethod.Radial360;
-      diskFront.fillOrigin = (int) Image.Origin360.Bottom;
-      // Origin Bottom at half fill keeps only the lower half, which crosses in front of the hole.
+      diskFront.fillOrigin = (int) Image.Origin360.Right;
+      // Origin Right at half fill, clockwise, keeps only the lower half, which crosses in front of
+      // the hole.
       diskFront.fillAmount = 0.5f; // half the ring, drawn over the hole
     }
 

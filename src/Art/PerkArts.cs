@@ -34,8 +34,8 @@ namespace TordeMex.Art
             Tint(holeEdge, Accent, 0.7f);
             Place(hole, 0, -0.45f, 0.5f * pulse, 0.22f * pulse, 0);
 
-            // old platform
-            float pOut = Span(p, 0.25f, 0.35f);
+            // old platform; from 0.92 nothing is shrunk, so the new one fades in at full size
+            float pOut = p < 0.92f ? Span(p, 0.25f, 0.35f) : 0f;
             Place(platform, 0, 0.25f, 0.8f * (1f - pOut), 0.1f * (1f - pOut), 0);
             // One image plays both platforms: before 0.92 its alpha follows the shrink, and from
             // 0.92 it fades back in as the new platform.

@@ -50,8 +50,9 @@ namespace TordeMex.Art
             Place(ground, 0f, -0.65f, 2f, 0.2f);
             Vector2 at = new Vector2(0f, 0.05f);
 
-            // Opens, then the MATTER is taken — it does not shatter, it erodes inward.
-            float take = Span(cycle, 0.25f, 0.45f);
+            // Opens, then the MATTER is taken — it does not shatter, it erodes inward. From 0.92
+            // nothing is taken, so the block is whole again as it fades back in.
+            float take = cycle < 0.92f ? Span(cycle, 0.25f, 0.45f) : 0f;
             // Squaring take keeps the block near full size early, then collapses it; at take 1 its
             // size is zero.
             float eaten = 1f - take * take;
@@ -217,10 +218,10 @@ namespace TordeMex.Art
                 float size = 0.16f * alpha + 0.02f;
                 Place(chunks[i], Mathf.Cos(s.x) * s.y, Mathf.Sin(s.x) * s.y * 0.8f, size, size * 0.6f,
                     s.x * 120f);
-                // (1.15 - y) / 0.2 is zero at the farthest respawn point and full by 0.95, so
-                // respawned chunks fade in rather than pop.
+                // (1.15 - y) / 0.25 is zero at the farthest respawn point and full by the nearest,
+                // 0.9, so respawned chunks fade in rather than pop.
                 Tint(chunks[i], Color.Lerp(VoidPal.Deep, new Color(0.45f, 0.40f, 0.50f), alpha),
-                    Mathf.Clamp01((1.15f - s.y) / 0.2f));
+                    Mathf.Clamp01((1.15f - s.y) / 0.25f));
             }
         }
     }

@@ -230,9 +230,14 @@ namespace TordeMex.Elements
 
         private void Update()
         {
-            // A lost body or a dead caster ends the hold without a throw.
+            // A lost body or a dead caster ends the hold without a throw. A body still there is
+            // let go where it is, so no machine keeps steering it to the last target.
             if (rig == null || player.data.dead)
             {
+                if (rig != null)
+                {
+                    NetworkingManager.RPC(typeof(AirThrower), nameof(AirThrower.RPC_Throw), path, 0f, 0f);
+                }
                 Destroy(this);
                 return;
             }
@@ -294,6 +299,7 @@ namespace TordeMex.Elements
         {
             if (tether != null)
             {
+                Destroy(tether.material);
                 Destroy(tether);
             }
         }

@@ -46,6 +46,7 @@ namespace TordeMex.Elements
             t += Time.deltaTime;
             if (t >= Seconds)
             {
+                Destroy(line.material);
                 Destroy(gameObject);
                 return;
             }

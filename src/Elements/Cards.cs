@@ -459,7 +459,12 @@ namespace TordeMex.Elements
             ring.startColor = ring.endColor = new Color(Mathf.Min(1f, color.r + 0.2f), Mathf.Min(1f, color.g + 0.2f), Mathf.Min(1f, color.b + 0.1f), 1f - phase);
             // Width goes from 0.35 to 0.05, so the ring never reaches zero width.
             ring.startWidth = ring.endWidth = 0.3f * (1f - phase) + 0.05f;
-            if (phase >= 1f) Destroy(gameObject);
+            if (phase >= 1f)
+            {
+                // The ring's material was made for this burst alone and goes with it.
+                Destroy(ring.material);
+                Destroy(gameObject);
+            }
         }
     }
 
@@ -549,7 +554,12 @@ namespace TordeMex.Elements
             line.startColor = new Color(0.45f, 1f, 0.3f, 1f - a);
             line.endColor = new Color(0.2f, 0.7f, 0.15f, 1f - a);
             line.startWidth = line.endWidth = 0.2f * (1f - a) + 0.03f;
-            if (a >= 1f) Destroy(gameObject);
+            if (a >= 1f)
+            {
+                // The line's material was made for this link alone and goes with it.
+                Destroy(line.material);
+                Destroy(gameObject);
+            }
         }
     }
 }

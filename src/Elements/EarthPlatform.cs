@@ -34,11 +34,12 @@ namespace TordeMex.Elements
 
         public static void Spawn(Vector2 at, float width, float height, float seconds)
         {
-            // Destroy is deferred to the end of the frame, so the old entry stays in the list
-            // until its OnDestroy runs.
+            // Destroy is deferred to the end of the frame, so the old entry is taken out of the
+            // list at once; another spawn in the same frame reaches the next oldest.
             if (live.Count >= MaxPlatforms && live[0] != null)
             {
                 Destroy(live[0].gameObject);
+                live.RemoveAt(0);
             }
 
             GameObject go = new GameObject("EarthPlatform");

@@ -577,6 +577,12 @@ namespace TordeMex.Elements
             // one, only extends the end time.
             if (Time.time >= corrodeUntil)
             {
+                // A corrosion that ran out before Update restored it is restored first, so its
+                // delta is not lost.
+                if (corrodeUntil > 0f)
+                {
+                    EndCorrode();
+                }
                 if (ammo != null)
                 {
                     // The delta is a fraction of the current multiplier and is stored so

@@ -31,10 +31,12 @@ namespace TordeMex.Elements
         // runs along it both ways.
         public static void Spawn(Player owner, Vector3 pos, Vector2 normal, float radius, float seconds, float burnSeconds, Player ignore = null)
         {
-            // At the cap, the oldest patch is destroyed. Its OnDestroy takes it out of the list.
+            // At the cap, the oldest patch is destroyed and taken out of the list at once: Destroy
+            // is deferred, and another spawn in the same frame must reach the next oldest.
             if (live.Count >= MaxPatches && live[0] != null)
             {
                 Destroy(live[0].gameObject);
+                live.RemoveAt(0);
             }
             // A near-zero normal falls back to up, so normalized never sees a zero vector.
             if (normal.sqrMagnitude < 0.01f)

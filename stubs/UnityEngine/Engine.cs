@@ -115,6 +115,7 @@ namespace UnityEngine
                     if (obj.destroyed) continue;
                     if (obj is GameObject go) DestroyTree(go);
                     else if (obj is Component c && !(c is Transform)) DestroyComponent(c);
+                    else if (!(obj is Component)) obj.destroyed = true;
                 }
             }
         }

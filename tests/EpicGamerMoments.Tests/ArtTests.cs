@@ -41,5 +41,18 @@ namespace EpicGamerMoments.Tests
             Host.Run(Host.Frame);
             Host.NoErrors();
         }
+
+        [Fact]
+        public void UnmakesBlockIsWholeAsItFadesBackIn()
+        {
+            var canvas = new GameObject("CardCanvas", typeof(Canvas));
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(300f, 420f);
+            GameObject art = Object.Instantiate(CardManager.Find("Unmake").cardArt, canvas.transform);
+            // 2.5 s into the 2.6 s cycle: the block's fade back in is half done.
+            Host.Run(2.5f);
+            Image block = art.GetComponentsInChildren<Image>(true)[2];
+            Assert.Equal(new Vector2(0.9f, 0.4f) * 150f, block.rectTransform.sizeDelta);
+            Assert.InRange(block.color.a, 0.3f, 0.7f);
+        }
     }
 }

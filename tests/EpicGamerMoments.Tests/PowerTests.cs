@@ -130,6 +130,21 @@ namespace EpicGamerMoments.Tests
         }
 
         [Fact]
+        public void GaleThrowLetsTheBodyFallWhenTheCasterDiesMidHold()
+        {
+            GameObject ball = Match.AddBall("Ball", -20f, 0.5f, 0.5f);
+            Player[] p = Host.Armed(new[] { "Gale Throw" }, (0, -25f), (1, 25f));
+            Host.AimAt(p[0], -20f, 1f);
+            Host.Block(p[0]);
+            Host.AimAt(p[0], -20f, 4f);
+            Host.Run(0.4f);
+            Assert.True(ball.transform.position.y > 2f);
+            Host.Kill(p[0], p[1]);
+            Host.Run(1f);
+            Assert.Equal(0.5f, ball.transform.position.y, 1);
+        }
+
+        [Fact]
         public void UpdraftLaunchesNearbyEnemiesOnAJump()
         {
             Player[] p = Host.Armed(new[] { "Updraft" }, (0, 0f), (1, 3f), (1, 8f));
