@@ -16,7 +16,7 @@ namespace TordeMex.Elements
         private const int MaxPlatforms = 12;
         /// <summary>
         /// Kept in spawn order, so index 0 is the oldest. Each platform removes itself in
-        /// OnDestroy.
+        /// OnDestroy, except the oldest at the cap, which Spawn takes out at once.
         /// </summary>
         private static readonly List<EarthPlatform> live = new List<EarthPlatform>();
         private static Sprite rock;
