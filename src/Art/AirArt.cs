@@ -55,13 +55,13 @@ namespace TordeMex.Art
             // starts, so the height loops without a jump.
             float y = rising ? Mathf.Lerp(-0.7f, 0.5f, Mathf.SmoothStep(0f, 1f, ph / 0.45f))
                              : Mathf.Lerp(0.5f, -0.7f, Span(ph, 0.45f, 1f));
-            float x2 = rising ? -0.2f : Mathf.Lerp(-0.2f, 0.5f, Span(ph, 0.45f, 1f)) + Mathf.Sin(T * 3f) * 0.05f;
-            Place(hero, x2, y, 0.3f, 0.3f);
+            float heroX = rising ? -0.2f : Mathf.Lerp(-0.2f, 0.5f, Span(ph, 0.45f, 1f)) + Mathf.Sin(T * 3f) * 0.05f;
+            Place(hero, heroX, y, 0.3f, 0.3f);
             // During the rise the wings are drawn shrunk and fully transparent. They open only for
             // the glide.
             float wingA = rising ? 0.2f : 1.0f;
-            Place(wingL, x2 - 0.22f * wingA, y + 0.02f, 0.10f, 0.35f * wingA, 70f);
-            Place(wingR, x2 + 0.22f * wingA, y + 0.02f, 0.10f, 0.35f * wingA, -70f);
+            Place(wingL, heroX - 0.22f * wingA, y + 0.02f, 0.10f, 0.35f * wingA, 70f);
+            Place(wingR, heroX + 0.22f * wingA, y + 0.02f, 0.10f, 0.35f * wingA, -70f);
             Tint(wingL, AirPal.Wind, rising ? 0f : 0.9f);
             Tint(wingR, AirPal.Wind, rising ? 0f : 0.9f);
             for (int i = 0; i < jets.Count; i++)
@@ -69,16 +69,16 @@ namespace TordeMex.Art
                 // The offset i / 6 spreads the six puffs evenly over one cycle. Even and odd puffs
                 // sit on either side of the hero.
                 float p = Cycle(0.4f, i / 6f);
-                Place(jets[i], x2 + (i % 2 == 0 ? -0.06f : 0.06f), y - 0.2f - p * 0.5f, 0.15f + p * 0.15f, 0.2f + p * 0.2f);
+                Place(jets[i], heroX + (i % 2 == 0 ? -0.06f : 0.06f), y - 0.2f - p * 0.5f, 0.15f + p * 0.15f, 0.2f + p * 0.2f);
                 Tint(jets[i], AirPal.Wind, rising ? (1f - p) * 0.8f : 0f);
             }
             // Charge drains from 1 to 0 over the rise, so phase 0.225 leaves 0.5.
             float charge = rising ? 1f - ph / 0.45f : 0f;
-            Place(barBack, x2, y + 0.3f, 0.4f, 0.05f);
+            Place(barBack, heroX, y + 0.3f, 0.4f, 0.05f);
             Tint(barBack, Color.black, 0.4f);
-            // The centre shifts by half the width change, so the bar stays anchored at x2 - 0.2,
-            // the left end of barBack. Charge 0.5 gives width 0.2 centred at x2 - 0.1.
-            Place(bar, x2 - 0.2f + 0.2f * charge, y + 0.3f, 0.4f * charge, 0.04f);
+            // The centre shifts by half the width change, so the bar stays anchored at heroX - 0.2,
+            // the left end of barBack. Charge 0.5 gives width 0.2 centred at heroX - 0.1.
+            Place(bar, heroX - 0.2f + 0.2f * charge, y + 0.3f, 0.4f * charge, 0.04f);
             Tint(bar, AirPal.Wind, 1f);
         }
     }

@@ -49,9 +49,9 @@ namespace TordeMex.Art
 
       Place(barBack, 0f, -0.75f, 1.2f, 0.07f);
       // Runs on its own clock, separate from p, and fills once every 4 units of T.
-      float t2 = Mathf.Repeat(T * 0.25f, 1f);
-      // Width 1.2*t2 centred at -0.6+0.6*t2 keeps the bar's left end fixed at -0.6.
-      Place(bar, -0.6f + 0.6f * t2, -0.75f, 1.2f * t2, 0.07f);
+      float barFill = Mathf.Repeat(T * 0.25f, 1f);
+      // Width 1.2*barFill centred at -0.6+0.6*barFill keeps the bar's left end fixed at -0.6.
+      Place(bar, -0.6f + 0.6f * barFill, -0.75f, 1.2f * barFill, 0.07f);
     }
   }
 }

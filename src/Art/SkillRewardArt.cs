@@ -40,8 +40,8 @@ namespace TordeMex.Art
                 float x = -0.6f + i * 0.3f;
                 bool lit = i < filled;
                 // The pulse reads the shared clock T, so all pips swell in step.
-                float flare2 = celebrate ? 1f + 0.15f * Mathf.Sin(T * 14f) : 1f;
-                Place(pips[i], x, 0f, 0.17f * flare2, 0.17f * flare2);
+                float swell = celebrate ? 1f + 0.15f * Mathf.Sin(T * 14f) : 1f;
+                Place(pips[i], x, 0f, 0.17f * swell, 0.17f * swell);
                 Tint(pips[i], lit ? Gold : new Color(0.4f, 0.3f, 0.2f), lit ? 1f : 0.4f);
                 Place(pipGlow[i], x, 0f, 0.45f, 0.45f);
                 Tint(pipGlow[i], Gold, lit ? (celebrate ? 0.7f : 0.35f) : 0f);

@@ -69,19 +69,19 @@ namespace TordeMex.Challenges
             playing = true;
             // Celebration group (screen-space, above the HUD).
             var celebration = new GameObject("Celebration", typeof(RectTransform));
-            var aroot = (RectTransform)celebration.transform;
-            aroot.SetParent(root, false);
-            aroot.anchoredPosition = new Vector2(0, 170);
+            var group = (RectTransform)celebration.transform;
+            group.SetParent(root, false);
+            group.anchoredPosition = new Vector2(0, 170);
 
             var confetti = new List<Image>();
             // Null sprite, so each ray is drawn as a plain tinted rectangle.
-            for (int i = 0; i < 10; i++) confetti.Add(Img(aroot, null, Gold)); // rays
-            var flash = Img(aroot, ArtSprites.Ring, Gold);
-            var halo = Img(aroot, ArtSprites.SoftCircle, Gold);
-            var star = Img(aroot, ArtSprites.SolidCircle, new Color(0.18f, 0.08f, 0.3f));
-            var starRay1 = Img(aroot, ArtSprites.Ring, Gold);
-            var starRay2 = Img(aroot, ArtSprites.Shard, Gold);
-            var starRay3 = Img(aroot, ArtSprites.Shard, Gold);
+            for (int i = 0; i < 10; i++) confetti.Add(Img(group, null, Gold)); // rays
+            var flash = Img(group, ArtSprites.Ring, Gold);
+            var halo = Img(group, ArtSprites.SoftCircle, Gold);
+            var star = Img(group, ArtSprites.SolidCircle, new Color(0.18f, 0.08f, 0.3f));
+            var starRay1 = Img(group, ArtSprites.Ring, Gold);
+            var starRay2 = Img(group, ArtSprites.Shard, Gold);
+            var starRay3 = Img(group, ArtSprites.Shard, Gold);
 
             const int pieces = 36;
             var shards = new List<(Image img, Vector2 pos, Vector2 vel, float spin)>();
@@ -89,17 +89,17 @@ namespace TordeMex.Challenges
             {
                 float a = Random.Range(0f, Mathf.PI * 2f);
                 float s = Random.Range(350f, 900f);
-                var img = Img(aroot, ArtSprites.Shard, Confetti[i % Confetti.Length]);
+                var img = Img(group, ArtSprites.Shard, Confetti[i % Confetti.Length]);
                 shards.Add((img, Vector2.zero,
                     new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * s + Vector2.up * 250f,
                     Random.Range(-720f, 720f)));
             }
 
-            var title = Txt(aroot, "CHALLENGE COMPLETE", 34, Gold);
-            var name = Txt(aroot, item.def.Name.ToUpper(), 76, Color.white);
+            var title = Txt(group, "CHALLENGE COMPLETE", 34, Gold);
+            var name = Txt(group, item.def.Name.ToUpper(), 76, Color.white);
             // playerID is shown 1-based. The card name falls back to the challenge name when no
             // card is given.
-            var who = Txt(aroot, (item.player != null ? "PLAYER " + (item.player.playerID + 1) + " EARNED" : "EARNED") + ":  " +
+            var who = Txt(group, (item.player != null ? "PLAYER " + (item.player.playerID + 1) + " EARNED" : "EARNED") + ":  " +
                 (item.card != null ? item.card.cardName.ToUpper() : item.def.Name.ToUpper()) + "   (" + item.def.Reward + ")",
                 30, new Color(1, 1, 1, 0.9f));
 

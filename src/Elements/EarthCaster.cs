@@ -67,7 +67,7 @@ namespace TordeMex.Elements
 
             float power = ElementRegistry.Power(player, Element.Earth);
             // Landslide challenge card: longer drags and bigger, longer-lived platforms.
-            float lsMult = TordeMex.Challenges.ChallengeList.HasCard(player, "Landslide") ? 1.5f : 1f;
+            float landslideMultiplier = TordeMex.Challenges.ChallengeList.HasCard(player, "Landslide") ? 1.5f : 1f;
             Vector2 cursor = Aim.CursorPoint(player);
 
             if (drag > 0)
@@ -77,7 +77,7 @@ namespace TordeMex.Elements
                 if (target != null)
                 {
                     // More copies hold the piece longer.
-                    float dragSeconds = (1.0f + 0.5f * (drag - 1)) * power * lsMult;
+                    float dragSeconds = (1.0f + 0.5f * (drag - 1)) * power * landslideMultiplier;
                     gameObject.AddComponent<EarthDrag>().Begin(player, target, cursor, dragSeconds);
                     ChallengeTracker.NoteEarth(player);
                     // Dragging takes priority; a successful grab never also raises a platform.
@@ -89,10 +89,10 @@ namespace TordeMex.Elements
             {
                 // Example: 2 copies at power 1 give 5.5 units, and 8.25 with Landslide. Height
                 // stays the fixed PlatformHeight.
-                float width = (PlatformWidth + 1.5f * (raise - 1)) * power * lsMult;
-                float npLeft = PlatformSeconds * power * lsMult;
+                float width = (PlatformWidth + 1.5f * (raise - 1)) * power * landslideMultiplier;
+                float platformSeconds = PlatformSeconds * power * landslideMultiplier;
                 // Sent to all clients so each one spawns the platform from the same values.
-                NetworkingManager.RPC(typeof(EarthCaster), nameof(RPC_Raise), player.playerID, cursor.x, cursor.y, width, npLeft);
+                NetworkingManager.RPC(typeof(EarthCaster), nameof(RPC_Raise), player.playerID, cursor.x, cursor.y, width, platformSeconds);
                 ChallengeTracker.NoteEarth(player);
             }
         }

@@ -37,7 +37,7 @@ namespace TordeMex.Elements
 
         public static float BurnDps(Player owner)
         {
-            float corrode = Challenges.ChallengeList.HasCard(owner, "Pyromaniac")
+            float pyromaniacMultiplier = Challenges.ChallengeList.HasCard(owner, "Pyromaniac")
                 ? CorrodeMultiplier
                 : 1f;
 
@@ -45,7 +45,7 @@ namespace TordeMex.Elements
             // no card gives 7 per second.
             return BurnDpsPerCopy * Mathf.Max(1, ElementRegistry.Copies(owner, "Fire Rounds")) // may burn with zero copies
                  * ElementRegistry.Power(owner, Element.Fire)
-                 * corrode;
+                 * pyromaniacMultiplier;
         }
 
         private static bool HasAny(Player p)
@@ -295,8 +295,8 @@ namespace TordeMex.Elements
                 }
             }
 
-            int capacitor = ElementRegistry.Copies(shooter, "Overcharge");
-            if (capacitor > 0)
+            int overchargeCopies = ElementRegistry.Copies(shooter, "Overcharge");
+            if (overchargeCopies > 0)
             {
                 string key = shooterId + ":" + targetId;
                 // The counter is per shooter-target pair, so hits on different targets do not add
@@ -311,7 +311,7 @@ namespace TordeMex.Elements
                     float power = ElementRegistry.Power(shooter, Element.Lightning);
                     // Each extra copy adds 25% stun. Example: 3 copies at power 1 give 1 * 1.5 =
                     // 1.5 s.
-                    target.data.stunHandler.AddStun(OverchargeStun * (1f + 0.25f * (capacitor - 1)) * power);
+                    target.data.stunHandler.AddStun(OverchargeStun * (1f + 0.25f * (overchargeCopies - 1)) * power);
                     ElementDamage.Deal(target, OverchargeDamage * power, shooter);
                     Vector3 at = target.transform.position;
                     for (int i = 0; i < 3; i++)

@@ -100,12 +100,12 @@ namespace TordeMex.Elements
                     {
                         continue;
                     }
-                    string pp = MapPieces.PathOf(piece);
+                    string piecePath = MapPieces.PathOf(piece);
                     // Several colliders can belong to one piece; this check keeps its path from
                     // being added twice.
-                    if (!paths.Contains(pp))
+                    if (!paths.Contains(piecePath))
                     {
-                        paths.Add(pp);
+                        paths.Add(piecePath);
                     }
                     // At most 6 paths, the target included.
                     if (paths.Count >= 6)
