@@ -104,7 +104,7 @@ namespace TordeMex.Art
         }
     }
 
-    // ------------------------------------------------------------ Thick Hide
+    // ------------------------------------------------------------ Stone Skin
     internal class StoneSkinArt : CardArtAnimator
     {
         private Image ground, body, shell;
@@ -330,7 +330,7 @@ namespace TordeMex.Art
             }
         }
     }
-    // ------------------------------------------------- Overload (Ice reward)
+    // ------------------------------------------- Overload (Lightning reward)
     internal class OverloadArt : RewardArt
     {
         protected override Color Accent { get { return new Color(0.55f, 0.85f, 1f); } }

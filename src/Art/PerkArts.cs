@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace TordeMex.Art
 {
-    // 4. INTO THE VOID
+    // INTO THE VOID
     internal class IntoTheVoidArt : RewardArt
     {
         /// <summary>
@@ -54,7 +54,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 5. GRAVITY CRUSH
+    // GRAVITY CRUSH
     internal class GravityCrushArt : CardArtAnimator
     {
         private class Shard
@@ -146,7 +146,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 8. CLUTCH
+    // CLUTCH
     internal class ClutchArt : CardArtAnimator
     {
         private Image glow, core, barBack, barFill;
@@ -202,7 +202,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 13. THE LAST BULLET
+    // THE LAST BULLET
     internal class LastBulletArt : CardArtAnimator
     {
         private Image lastGlow, glow, trail, flash;
@@ -269,7 +269,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 14. PARRY GOD
+    // PARRY GOD
     internal class ParryGodArt : CardArtAnimator
     {
         private readonly List<Image> shots = new List<Image>();
@@ -340,7 +340,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 17. HYPE TRAIN
+    // HYPE TRAIN
     internal class HypeTrainArt : CardArtAnimator
     {
         private readonly List<Image> lines = new List<Image>();
@@ -409,7 +409,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 19. MAIN CHARACTER
+    // MAIN CHARACTER
     internal class MainCharacterArt : CardArtAnimator
     {
         private readonly List<Image> enemies = new List<Image>();
@@ -472,7 +472,7 @@ namespace TordeMex.Art
         }
     }
 
-    // 20. LOW DIFF LOBBY
+    // LOW DIFF LOBBY
     internal class LowDiffArt : CardArtAnimator
     {
         private readonly List<Image> motes = new List<Image>();

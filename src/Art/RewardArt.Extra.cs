@@ -137,7 +137,7 @@ namespace TordeMex.Art
         }
     }
 
-    // Clutch
+    // Serial Clutcher
     internal class SerialClutcherArt : RewardArt
     {
         private readonly List<RectTransform> hearts = new List<RectTransform>();
@@ -182,7 +182,7 @@ namespace TordeMex.Art
         }
     }
 
-    // Marathon Man
+    // Marathon
     internal class MarathonArt : RewardArt
     {
         private readonly List<Image> trail = new List<Image>();
