@@ -298,7 +298,7 @@ namespace TordeMex
 
         // Parry God: blocking a projectile refunds the block cooldown, at most once per
         // refund window (shorter with more copies, never under 1s)
-        private void OnBlockedProjectile(UnityEngine.GameObject projectile, UnityEngine.Vector3 forward, UnityEngine.Vector3 hitPos)
+        private void OnBlockedProjectile(GameObject projectile, Vector3 forward, Vector3 hitPos)
         {
             int parryCopies = Copies(Moment.ParryGod);
             if (parryCopies <= 0 || data.dead) return;

@@ -53,7 +53,7 @@ namespace TordeMex.Art
         Place(motes[i], mx * Mathf.Cos(tilt) - my * Mathf.Sin(tilt), mx * Mathf.Sin(tilt) + my * Mathf.Cos(tilt),
               0.05f, 0.05f);
         // motes on the upper arc go behind the hole, the rest in front of it
-        ((RectTransform) motes[i].transform).SetSiblingIndex(
+        motes[i].transform.SetSiblingIndex(
             Mathf.Sin(a) > 0f ? 2 : motes[i].transform.parent.childCount - 2);
       }
       // Same size and tilt as diskBack, so the front half lines up with the back ring.

@@ -160,14 +160,14 @@ namespace TordeMex.Challenges
             var x = Screen.width - width - 20 * s;
             var y = Screen.height * ToastTopFraction;
 
-            toasts.RemoveAll(t => Time.unscaledTime - t.ShownAt > ChallengeHud.ToastSeconds);
+            toasts.RemoveAll(t => Time.unscaledTime - t.ShownAt > ToastSeconds);
 
             foreach (var toast in toasts)
             {
                 var def = ChallengeList.Get(toast.Id);
                 var age = Time.unscaledTime - toast.ShownAt;
 
-                var fade = age > ChallengeHud.ToastSeconds - 0.4f ? (ChallengeHud.ToastSeconds - age) / 0.4f : 1f;
+                var fade = age > ToastSeconds - 0.4f ? (ToastSeconds - age) / 0.4f : 1f;
                 var slide = Mathf.Clamp01(age / 0.15f);
 
                 var panel = new Rect(x + (1f - slide) * 60 * s, y, width, height);
@@ -215,14 +215,14 @@ namespace TordeMex.Challenges
 
         private void EnsureStyles()
         {
-            if (this.left != null)
+            if (left != null)
             {
                 return;
             }
 
-            this.left = new GUIStyle(GUI.skin.label) { fontStyle = FontStyle.Bold, alignment = TextAnchor.MiddleLeft };
-            this.right = new GUIStyle(GUI.skin.label) { fontStyle = FontStyle.Bold, alignment = TextAnchor.MiddleRight };
-            this.small = new GUIStyle(GUI.skin.label) { alignment = TextAnchor.MiddleLeft };
+            left = new GUIStyle(GUI.skin.label) { fontStyle = FontStyle.Bold, alignment = TextAnchor.MiddleLeft };
+            right = new GUIStyle(GUI.skin.label) { fontStyle = FontStyle.Bold, alignment = TextAnchor.MiddleRight };
+            small = new GUIStyle(GUI.skin.label) { alignment = TextAnchor.MiddleLeft };
         }
     }
 }

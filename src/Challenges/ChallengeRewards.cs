@@ -33,24 +33,24 @@ namespace TordeMex.Challenges
 
         public static void Register()
         {
-            Build<TordeMex.Cards.SharpshooterReward>(ChallengeId.Sharpshooter);
-            Build<TordeMex.Cards.UntouchableReward>(ChallengeId.Untouchable);
-            Build<TordeMex.Cards.SerialClutcherReward>(ChallengeId.SerialClutcher);
-            Build<TordeMex.Cards.MarathonReward>(ChallengeId.Marathon);
-            Build<TordeMex.Cards.UnderdogReward>(ChallengeId.Underdog);
-            Build<TordeMex.Cards.PacifistReward>(ChallengeId.Pacifist);
-            Build<TordeMex.Cards.RampageReward>(ChallengeId.Rampage);
-            Build<TordeMex.Cards.HitStreakReward>(ChallengeId.HitStreak);
-            Build<TordeMex.Cards.BounceLordReward>(ChallengeId.BounceLord);
-            Build<TordeMex.Cards.TrickShotReward>(ChallengeId.TrickShot);
-            Build<TordeMex.Cards.CrowdControlReward>(ChallengeId.CrowdControl);
-            Build<TordeMex.Cards.SnipeReward>(ChallengeId.Snipe);
-            Build<TordeMex.Cards.PyromaniacReward>(ChallengeId.Pyromaniac);
-            Build<TordeMex.Cards.OverloadReward>(ChallengeId.Overload);
-            Build<TordeMex.Cards.ColdBloodedReward>(ChallengeId.ColdBlooded);
-            Build<TordeMex.Cards.PlagueDoctorReward>(ChallengeId.PlagueDoctor);
-            Build<TordeMex.Cards.LandslideReward>(ChallengeId.Landslide);
-            Build<TordeMex.Cards.IntoTheVoidReward>(ChallengeId.IntoTheVoid);
+            Build<Cards.SharpshooterReward>(ChallengeId.Sharpshooter);
+            Build<Cards.UntouchableReward>(ChallengeId.Untouchable);
+            Build<Cards.SerialClutcherReward>(ChallengeId.SerialClutcher);
+            Build<Cards.MarathonReward>(ChallengeId.Marathon);
+            Build<Cards.UnderdogReward>(ChallengeId.Underdog);
+            Build<Cards.PacifistReward>(ChallengeId.Pacifist);
+            Build<Cards.RampageReward>(ChallengeId.Rampage);
+            Build<Cards.HitStreakReward>(ChallengeId.HitStreak);
+            Build<Cards.BounceLordReward>(ChallengeId.BounceLord);
+            Build<Cards.TrickShotReward>(ChallengeId.TrickShot);
+            Build<Cards.CrowdControlReward>(ChallengeId.CrowdControl);
+            Build<Cards.SnipeReward>(ChallengeId.Snipe);
+            Build<Cards.PyromaniacReward>(ChallengeId.Pyromaniac);
+            Build<Cards.OverloadReward>(ChallengeId.Overload);
+            Build<Cards.ColdBloodedReward>(ChallengeId.ColdBlooded);
+            Build<Cards.PlagueDoctorReward>(ChallengeId.PlagueDoctor);
+            Build<Cards.LandslideReward>(ChallengeId.Landslide);
+            Build<Cards.IntoTheVoidReward>(ChallengeId.IntoTheVoid);
         }
 
         /// <summary>Stretch the gravity hole zone if the player holds the Crowd Control card.</summary>
@@ -87,7 +87,7 @@ namespace TordeMex.Challenges
                 return;
             }
 
-            if (!ChallengeRewards.granted.Add(playerId + ":" + challenge) || ChallengeList.HasCard(player, info.cardName))
+            if (!granted.Add(playerId + ":" + challenge) || ChallengeList.HasCard(player, info.cardName))
             {
                 EpicGamerPlugin.Log("Skipped duplicate reward " + info.cardName + " for player " + (playerId + 1));
                 return;

@@ -107,7 +107,7 @@ namespace TordeMex.Challenges
         {
             MenuHandler.CreateText("VALTEMEX'S EPIC GAMER MOMENTS", menu, out _, 60);
             MenuHandler.CreateText("Challenges: finish one during a game to earn its reward card. The switch is also under the game mode button in the online lobby. Only the host's settings count.", menu, out _, 26);
-            MenuHandler.CreateToggle(ChallengeState.Enabled, "Play with challenges", menu, (bool on) => { ChallengeState.Enabled = on; enabledConfig.Value = on; ChallengeState.Push(); }, 34);
+            MenuHandler.CreateToggle(Enabled, "Play with challenges", menu, (bool on) => { Enabled = on; enabledConfig.Value = on; Push(); }, 34);
             MenuHandler.CreateText(" ", menu, out _, 20);
             MenuHandler.CreateText("Turn off challenges you don't like:", menu, out _, 30);
 
@@ -117,7 +117,7 @@ namespace TordeMex.Challenges
 
                 MenuHandler.CreateToggle(challengeConfig[id].Value,
                     def.Name + "  -  " + def.Goal + " (" + def.Target + ")  >  " + def.Reward,
-                    menu, (bool on) => ChallengeState.SetChallenge(id, on), 24);
+                    menu, (bool on) => SetChallenge(id, on), 24);
             }
         }
     }

@@ -19,8 +19,8 @@ namespace TordeMex.Elements
         /// Direct access to PlayerVelocity's private velocity field. Writing it changes the body's
         /// velocity for this step.
         /// </summary>
-        private static readonly AccessTools.FieldRef<PlayerVelocity, UnityEngine.Vector2> Velocity =
-            AccessTools.FieldRefAccess<PlayerVelocity, UnityEngine.Vector2>("velocity");
+        private static readonly AccessTools.FieldRef<PlayerVelocity, Vector2> Velocity =
+            AccessTools.FieldRefAccess<PlayerVelocity, Vector2>("velocity");
         // a brief press (a normal jump) shouldn't spin up a flight
         private const float HoldDelay = 0.15f;
 

@@ -67,7 +67,7 @@ namespace TordeMex.Elements
 
             float power = ElementRegistry.Power(player, Element.Earth);
             // Landslide challenge card: longer drags and bigger, longer-lived platforms.
-            float landslideMultiplier = TordeMex.Challenges.ChallengeList.HasCard(player, "Landslide") ? 1.5f : 1f;
+            float landslideMultiplier = ChallengeList.HasCard(player, "Landslide") ? 1.5f : 1f;
             Vector2 cursor = Aim.CursorPoint(player);
 
             if (drag > 0)

@@ -422,7 +422,7 @@ namespace TordeMex.Elements
     }
 
     /// <summary>Every projectile impact, player or wall, goes to the element triggers.</summary>
-    [HarmonyLib.HarmonyPatch(typeof(ProjectileHit), "Hit")]
+    [HarmonyPatch(typeof(ProjectileHit), "Hit")]
     internal static class ProjectileHitPatch
     {
         private static void Postfix(ProjectileHit __instance, HitInfo __0)
@@ -442,7 +442,7 @@ namespace TordeMex.Elements
 
     /// <summary>Wall bounces get their element handling here (ProjectileHit sits on the same
     /// object or one of its relatives).</summary>
-    [HarmonyLib.HarmonyPatch(typeof(RayHitReflect), "DoHitEffect")]
+    [HarmonyPatch(typeof(RayHitReflect), "DoHitEffect")]
     internal static class BounceHitPatch
     {
         private static void Postfix(RayHitReflect __instance, HitInfo __0)
@@ -825,7 +825,7 @@ namespace TordeMex.Elements
     /// <summary>Lag delays the player's input: buffer the raw input while Lagged and feed the
     /// movement code the newest sample that is at least LagSeconds old. Outside Lag the buffer
     /// is cleared.</summary>
-    [HarmonyLib.HarmonyPatch(typeof(GeneralInput), "Update")]
+    [HarmonyPatch(typeof(GeneralInput), "Update")]
     internal static class InputLagPatch
     {
         private struct Frame
@@ -906,7 +906,7 @@ namespace TordeMex.Elements
     }
 
     /// <summary>Healing is refused while the player's heal is blocked by venom.</summary>
-    [HarmonyLib.HarmonyPatch(typeof(HealthHandler), "Heal")]
+    [HarmonyPatch(typeof(HealthHandler), "Heal")]
     internal static class PoisonHealBlockPatch
     {
         private static bool Prefix(HealthHandler __instance)
