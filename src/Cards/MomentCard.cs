@@ -41,7 +41,7 @@ namespace TordeMex.Cards
 
         public override string GetModName()
         {
-            return "VALTEMEX";
+            return EpicGamerPlugin.ModInitials;
         }
 
         /// <summary>

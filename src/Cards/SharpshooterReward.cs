@@ -27,7 +27,7 @@ namespace TordeMex.Cards
 
         public override bool GetEnabled() => false;
 
-        public override string GetModName() => "VALTEMEX";
+        public override string GetModName() => EpicGamerPlugin.ModInitials;
 
         /// <summary>
         /// Left empty because all effects come from the values set in SetupCard.

@@ -22,7 +22,7 @@ namespace TordeMex.Challenges
         private Font font;
         private bool playing;
         private static readonly Color Gold = new Color(1f, 0.82f, 0.25f);
-        private static readonly Color[] Confetti = { new Color(1f, 0.82f, 0.25f), new Color(0.75f, 0.45f, 1f),
+        private static readonly Color[] Confetti = { Gold, new Color(0.75f, 0.45f, 1f),
             Color.white, new Color(1f, 0.45f, 0.8f), new Color(0.4f, 0.9f, 1f) };
 
         public static void Play(Player player, ChallengeDef def, CardInfo card)

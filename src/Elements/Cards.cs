@@ -367,7 +367,7 @@ namespace TordeMex.Elements
                     // Ignite comes before the damage, so a target is already burning when the hit
                     // lands. The burn lasts 3s * power. The damage is 15 * copies * power, so 2
                     // copies at power 1 deal 30.
-                    ElementStatus.For(p).Ignite(burnSource, ElementHits.BurnDps(burnSource), 3f * power);
+                    ElementStatus.For(p).Ignite(burnSource, ElementHits.BurnDps(burnSource), ElementHits.BurnSeconds * power);
                     ElementDamage.Deal(p, CombustionDamage * combustion * power, burnSource);
                 }
                 MomentBanner.Show("COMBUSTION!", burnSource, new Color(1f, 0.5f, 0.15f));
@@ -393,7 +393,7 @@ namespace TordeMex.Elements
             {
                 // Moves the full stack count at the snapshot DPS per stack, lasting 5s * Poison
                 // power.
-                ElementStatus.For(next).AddVenom(poisoner, dying.SnapVenomDpsPerStack, 5f * ElementRegistry.Power(poisoner, Element.Poison), stacks);
+                ElementStatus.For(next).AddVenom(poisoner, dying.SnapVenomDpsPerStack, ElementHits.PoisonSeconds * ElementRegistry.Power(poisoner, Element.Poison), stacks);
                 VenomCloud.Spawn(at, 1.5f);
                 VenomCloud.Spawn(next.transform.position, 1.5f);
                 ToxicLink.Draw(at, next.transform.position);

@@ -77,7 +77,7 @@ namespace TordeMex.Elements
                 if (target != null)
                 {
                     // More copies hold the piece longer.
-                    float dragSeconds = (1.0f + 0.5f * (drag - 1)) * power * landslideMultiplier;
+                    float dragSeconds = (DragSeconds + 0.5f * (drag - 1)) * power * landslideMultiplier;
                     gameObject.AddComponent<EarthDrag>().Begin(player, target, cursor, dragSeconds);
                     ChallengeTracker.NoteEarth(player);
                     // Dragging takes priority; a successful grab never also raises a platform.
