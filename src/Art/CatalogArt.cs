@@ -373,13 +373,13 @@ namespace TordeMex.Art
             {
                 // Six bolts 60° apart, starting at 30°.
                 var ang = (i * 60f + 30f) * Mathf.Deg2Rad;
-                // Each bolt sits at 0.35 + spd/2 along its direction, so its inner end stays 0.35
-                // out horizontally (0.45 vertically) while its length grows from 0.25 to 0.6.
-                var spd = 0.25f + det * 0.35f;
+                // Each bolt sits at 0.35 + length/2 along its direction, so its inner end stays
+                // 0.35 out horizontally (0.45 vertically) while its length grows from 0.25 to 0.6.
+                var length = 0.25f + det * 0.35f;
                 var d = new Vector2(Mathf.Cos(ang), Mathf.Sin(ang));
                 Place(bolts[i],
-                    d.x * (0.35f + spd / 2f), 0.05f + d.y * (0.45f + spd / 2f),
-                    spd, 0.03f, ang * Mathf.Rad2Deg + UnityEngine.Random.Range(-10f, 10f));
+                    d.x * (0.35f + length / 2f), 0.05f + d.y * (0.45f + length / 2f),
+                    length, 0.03f, ang * Mathf.Rad2Deg + UnityEngine.Random.Range(-10f, 10f));
                 Tint(bolts[i], Color.white, full && c < 0.85f ? 1f : 0f);
             }
         }
